@@ -1,0 +1,29 @@
+using UnityEngine;
+
+public class CollectableItemRandomWeapon : CollectableItemBase
+{
+	[SerializeField]
+	private int score;
+	protected override void CollectItem(PlayerManager playerManager)
+	{
+		base.CollectItem(playerManager);
+		// If the pickup revives downed teammates it grants nothing else and plays no voice line.
+		if (!GameManager.instance.playersManager.StartRespawnOtherPlayersCoroutine(trsf.position))
+		{
+			playerManager.shield.AddLife();
+			// Passing -1 lets ApplyWeaponData choose the weapon; the returned index picks the
+			// voice line.
+			int data = playerManager.ApplyWeaponData(-1);
+			voiceSound = MainManager.instance.playerWeaponDatas[data].soundData;
+			// Score bonus is tied to the shield ending up at max after AddLife.
+			if (playerManager.shield.IsMaxLife())
+			{
+				GameManager.instance.scoreManager.ActivateCollectableScore(trsf.localPosition, Owner.none, score);
+			}
+		}
+		else
+		{
+			voiceSound = null;
+		}
+	}
+}

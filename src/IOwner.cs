@@ -1,0 +1,7 @@
+/// <summary>
+/// Assigns which player slot an object belongs to.
+/// </summary>
+public interface IOwner
+{
+    void SetOwner(Owner _owner);
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Called from a central per-frame loop.
+/// </summary>
+public interface IUpdatable
+{
+    void DoUpdate();
+}

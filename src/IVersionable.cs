@@ -1,0 +1,7 @@
+/// <summary>
+/// Supplies a version string.
+/// </summary>
+public interface IVersionable
+{
+    string GetVersionNumber();
+}
