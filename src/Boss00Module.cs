@@ -181,7 +181,7 @@ public class Boss00Module : MonoBehaviour, IDamageable
         // overclock hits give sound feedback.
         if(vulnerable == false)
         {
-            if(hitType == HitType.Shoot || hitType == HitType.OverClock)
+            if(hitType == HitType.Shot || hitType == HitType.OverClock)
             {
                 if (hitInvulnerableSound != null)
                 {

@@ -45,11 +45,11 @@ public class Boss01Core : MonoBehaviour, IDamageable
 	// Token: 0x0600185A RID: 6234 RVA: 0x000B3CC4 File Offset: 0x000B1EC4
 	public void Hit(int damages, HitType hitType, Owner owner)
 	{
-		// Invulnerable hits deal no damage and never touch the gauge; only Normal and OverClock
+		// Invulnerable hits deal no damage and never touch the gauge; only Shot and OverClock
 		// hits play the blocked sound.
 		if (!this.vulnerable)
 		{
-			if (hitType == HitType.Normal || hitType == HitType.OverClock)
+			if (hitType == HitType.Shot || hitType == HitType.OverClock)
 			{
 				if (this.hitInvulnerableSound != null)
 				{

@@ -52,7 +52,7 @@ public class Boss01Pad : MonoBehaviour, IDamageable
 		// hits play the blocked sound.
 		if (!this.vulnerable)
 		{
-			if (hitType == HitType.Normal || hitType == HitType.OverClock)
+			if (hitType == HitType.Shot || hitType == HitType.OverClock)
 			{
 				if (this.hitInvulnerableSound != null)
 				{

@@ -121,7 +121,7 @@ public class Boss03 : BossBase
 			currentLife = phase2Life;
 			coreBack.gameObject.SetActive(false);
 		}
-		UpdateBossLifeGauge();
+		UpdateBossLifeGauge(0);
 
         canShoot = false;
         // Player speed factor is 0 during the fight; ResetBoss restores it to 1.
@@ -256,7 +256,7 @@ public class Boss03 : BossBase
             }
         }
 
-        GameManager.instance.levelManager.ForceNextBlock(2);
+        GameManager.instance.levelManager.ForceNextBlock(2, 0);
         GameManager.instance.levelManager.ChangeTargetSpeed(phase0CatchingLevelSpeed, 2);
         MainManager.instance.soundManager.dynamicMusicPlayer.CrossFade(2, 0);
         // Waits until the core rises above phase1StartPosition.y before phase 1 begins.
@@ -336,7 +336,7 @@ public class Boss03 : BossBase
             yield return waitFixedUpdate;
         }
 
-        GameManager.instance.levelManager.ForceNextBlock(4);
+        GameManager.instance.levelManager.ForceNextBlock(4, 0);
 
         StartCoroutine(Phase2Coroutine());
     }
@@ -383,9 +383,9 @@ public class Boss03 : BossBase
 
         // DestroyBoss is called before the core's dying loop, so the level advances while the core
         // still animates.
-        DestroyBoss();
+        DestroyBoss(Owner.none);
 
-        GameManager.instance.levelManager.ForceNextBlock(6);
+        GameManager.instance.levelManager.ForceNextBlock(6, 0);
 
         while (core.dying)
         {

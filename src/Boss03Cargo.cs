@@ -2,8 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-public enum CargoStat { active, inactive, vulnerable };
-
 [System.Serializable]
 public class Boss03CargoMobToSpawn
 {

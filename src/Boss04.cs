@@ -175,7 +175,7 @@ public sealed class Boss04 : BossBase
 
 		// Only phase 2 life is scaled by difficulty here. The shields and faces return their own
 		// life values.
-		phase2Life = SetLifeAccordingToDifficulty(phase2StartLife, statsOnly: true);
+		phase2Life = SetLifeAccordingToDifficulty(phase2StartLife, changeLifeWithPlayersCount: true);
 
 		totalLife = phase0Life + phase1Life + phase2Life;
 
@@ -199,8 +199,8 @@ public sealed class Boss04 : BossBase
 
 		for (int i = 0; i < facesCount; i++)
 		{
-			faces[i].Enable(enableSprites: false);
-			oppositeFaces[i].Enable(enableSprites: false);
+			faces[i].Enable(spawn: false);
+			oppositeFaces[i].Enable(spawn: false);
 		}
 
 		// A later starting phase skips the life of the earlier phases and hides the shields.
@@ -270,8 +270,8 @@ public sealed class Boss04 : BossBase
 		else
 			GameManager.instance.dropManager.SpawnCollectables(oppositeRoot.position, collectableDropData);
 
-		StartCoroutine(PlayDestructionDataCoroutine(bossDestructionDatas, root, null, 0, owner, xFlip: true));
-		StartCoroutine(PlayDestructionDataCoroutine(bossDestructionDatas, oppositeRoot, null, 0, owner, xFlip: false));
+		StartCoroutine(PlayDestructionDataCoroutine(bossDestructionDatas, root, null, 0, owner, true));
+		StartCoroutine(PlayDestructionDataCoroutine(bossDestructionDatas, oppositeRoot, null, 0, owner, false));
 	}
 
 	private void SetVulnerableFace()
@@ -434,8 +434,8 @@ public sealed class Boss04 : BossBase
 	{
 		GameManager.instance.levelManager.ForceNextBlock(2, 0);
 
-		shield.Enable(enableSprite: true);
-		oppositeShield.Enable(enableSprite: true);
+		shield.Enable(spawn: true);
+		oppositeShield.Enable(spawn: true);
 
 		yield return new WaitForSeconds(1f);
 

@@ -193,7 +193,7 @@ public class Boss06Phase0 : BossPartBase
         {
             SoundPlayer.instance.PlaySound(spawnSound);
         }
-        EnableColliders(value: true);
+        EnableColliders(enable: true);
         yield return StartCoroutine(boss06Phase0Animation.SpawnCoroutine());
         // Escorts are enabled only after the spawn animation ends, so the first cycle starts with
         // its escorts already spawning.
@@ -236,11 +236,11 @@ public class Boss06Phase0 : BossPartBase
         {
             damagedFxs[i].Stop(withChildren: false);
         }
-        EnableColliders(value: false);
+        EnableColliders(enable: false);
         // Both cores explode at once; only the partsOff sequence is awaited and receives the
         // overclock bonus, so the bonus is granted once.
-        StartCoroutine(boss.PlayDestructionDataCoroutine(bossDestructionDatas, partsOn.coreDestructionTransform, partsOn.spriteRenderers, 0, owner));
-        yield return StartCoroutine(boss.PlayDestructionDataCoroutine(bossDestructionDatas, partsOff.coreDestructionTransform, partsOff.spriteRenderers, overClockBonus, owner, changeDestructionPosition: true));
+        StartCoroutine(boss.PlayDestructionDataCoroutine(bossDestructionDatas, partsOn.coreDestructionTransform, partsOn.spriteRenderers, 0, owner, false));
+        yield return StartCoroutine(boss.PlayDestructionDataCoroutine(bossDestructionDatas, partsOff.coreDestructionTransform, partsOff.spriteRenderers, overClockBonus, owner, true));
         dying = false;
         base.gameObject.SetActive(value: false);
     }

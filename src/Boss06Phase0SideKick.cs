@@ -101,7 +101,7 @@ public class Boss06Phase0SideKick : BossPartBase
         }
         Color eyeColor = new Color(0f, 0f, 0f, 0f);
         eyeSprite.color = eyeColor;
-        EnableColliders(value: true);
+        EnableColliders(enable: true);
         yield return StartCoroutine(MoveCoroutine(spawnDuration, closedPosition, openedPosition));
         eyeSprite.gameObject.SetActive(value: true);
         // The eye fades in over about half a second, advanced by frame time, not fixed time.
@@ -137,10 +137,10 @@ public class Boss06Phase0SideKick : BossPartBase
         {
             damagedFxs[i].Stop(withChildren: false);
         }
-        EnableColliders(value: false);
+        EnableColliders(enable: false);
         // Retract runs alongside the explosions; only the explosions are awaited.
         StartCoroutine(MoveCoroutine(retractDuration, openedPosition, closedPosition));
-        yield return StartCoroutine(boss.PlayDestructionDataCoroutine(bossDestructionDatas, bossDestructionTransform, spriteRenderers, overClockBonus, owner));
+        yield return StartCoroutine(boss.PlayDestructionDataCoroutine(bossDestructionDatas, bossDestructionTransform, spriteRenderers, overClockBonus, owner, true));
         dying = false;
         base.gameObject.SetActive(value: false);
         // Runs after the object is disabled so no coroutine, including the retract, survives into

@@ -156,7 +156,7 @@ public class Boss06Phase2 : BossPartBase
 
         hasBeenHit = false;
         // Random previous cell, so the first teleport also avoids one cell.
-        lastCellIndex = Random.Range(0, teleportRandomCells.Length);
+        lastCellIndex = UnityEngine.Random.Range(0, teleportRandomCells.Length);
 
         overClockValue = 0;
         stunTimer = 0;
@@ -204,11 +204,11 @@ public class Boss06Phase2 : BossPartBase
 
     protected override bool CheckHit(HitType hitType)
     {
-        // Only overclock hits (single or AoE) get through while vulnerable. Normal hits play the
+        // Only overclock hits (single or AoE) get through while vulnerable. Shot hits play the
         // invulnerable sound and are rejected.
         if ((!vulnerable || (hitType != HitType.AoeOverClock && hitType != HitType.OverClock)))
         {
-            if (hitType == HitType.Normal)
+            if (hitType == HitType.Shot)
             {
                 SoundPlayer.instance.PlaySound(hitInvulnerableSound);
             }
@@ -342,7 +342,7 @@ public class Boss06Phase2 : BossPartBase
         }
         else if (GetCurrentLifeRatio() < secondaryPatternLifeRatio2)
         {
-            activatePatternCoroutine = StartCoroutine(ActivatePatternCoroutine(Random.Range(1, 3)));
+            activatePatternCoroutine = StartCoroutine(ActivatePatternCoroutine(UnityEngine.Random.Range(1, 3)));
 
             while (activatePatternCoroutine != null)
             {

@@ -153,9 +153,9 @@ public class BossPartBase : MonoBehaviour, IDamageable
 	{
 		if (!vulnerable)
 		{
-			// Only player and overclock hits get the invulnerable clang; other hit types are
+			// Only shot and overclock hits get the invulnerable clang; other hit types are
 			// dropped silently.
-			if (hitType == HitType.Player || hitType == HitType.OverClock)
+			if (hitType == HitType.Shot || hitType == HitType.OverClock)
 			{
 				if (hitInvulnerableSound != null)
 				{
@@ -297,7 +297,7 @@ public class BossPartBase : MonoBehaviour, IDamageable
 		}
 		EnableColliders(enable: false);
 		// Waits for the boss to play the destruction data before hiding the part.
-		yield return StartCoroutine(boss.PlayDestructionDataCoroutine(bossDestructionDatas, bossDestructionTransform, spriteRenderers, overClockBonus, owner));
+		yield return StartCoroutine(boss.PlayDestructionDataCoroutine(bossDestructionDatas, bossDestructionTransform, spriteRenderers, overClockBonus, owner, true));
 		dying = false;
 		base.gameObject.SetActive(value: false);
 	}

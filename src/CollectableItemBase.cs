@@ -20,7 +20,7 @@ public class CollectableItemBase : PooledObjectMoveWithLevel
 	protected ObjectPool grabFXPool;
 	public override void Initialize()
 	{
-		grabFXPool = GameManager.instance.poolManager.GetPool(grabFXData);
+		grabFXPool = GameManager.instance.poolManager.GetPool(grabFXData, Owner.none);
 		base.Initialize();
 	}
 	public override void Enable()

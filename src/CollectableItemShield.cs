@@ -27,6 +27,6 @@ public class CollectableItemShield : CollectableItemBase
 	protected override void CollectItem(PlayerManager playerManager)
 	{
 		base.CollectItem(playerManager);
-		playerManager.shield.AddLife();
+		playerManager.shield.AddLife(1);
 	}
 }

@@ -21,7 +21,7 @@ public class CollectableItemWeapon : CollectableItemBase
 	}
 	protected override void CollectItem(PlayerManager playerManager)
 	{
-		int data = playerManager.ApplyWeaponData(weaponIndex);
+		int data = playerManager.ApplyWeaponData(weaponIndex, true);
 		// Unlock sound replaces the grab sound the first time this ship is unlocked.
 		if (MainManager.instance.UnlockShip(weaponIndex))
 		{

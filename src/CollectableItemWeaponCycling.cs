@@ -69,7 +69,7 @@ public class CollectableItemWeaponCycling : CollectableItemBase
 	}
 	protected override void CollectItem(PlayerManager playerManager)
 	{
-		int data = playerManager.ApplyWeaponData(currentWeaponIndex);
+		int data = playerManager.ApplyWeaponData(currentWeaponIndex, true);
 		SoundPlayer.instance.PlaySound(grabSound);
 		voiceSound = MainManager.instance.playerWeaponDatas[data].soundData;
 	}

@@ -190,6 +190,6 @@ public class EndGameUI : MonoBehaviour
         {
             endMenu.Open(true);
         }
-        MainManager.instance.EnterMenu(playSound: true);
+        MainManager.instance.EnterMenu(enter: true);
     }
 }

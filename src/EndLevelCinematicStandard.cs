@@ -1,7 +1,6 @@
 using System.Collections;
 using UnityEngine;
 using UnityEngine.Serialization;
-using Functions;
 
 public class EndLevelCinematicStandard : EndLevelCinematicBase
 {

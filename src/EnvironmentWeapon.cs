@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.Serialization;
-using Functions;
 
 /// <summary>
 /// A level weapon that only exists at or above its difficulty and fires with no owning player.

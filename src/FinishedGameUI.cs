@@ -52,7 +52,7 @@ public class FinishedGameUI : MenuBase
 		// gets menu control only after both finish.
 		yield return ((MonoBehaviour)this).StartCoroutine(ShowThankYouCoroutine());
 		yield return ((MonoBehaviour)this).StartCoroutine(ShowMenuCoroutine());
-		MainManager.instance.EnterMenu(activate: true);
+		MainManager.instance.EnterMenu(enter: true);
 		OnOpen();
 	}
 

@@ -219,7 +219,7 @@ public class InGameUIManager : MenuControllerBase
 		if (open)
 		{
 			GameManager.instance.playersManager.EnableInputs(enable: false);
-			GameManager.instance.timeManager.PauseTime(pause: true);
+			GameManager.instance.timeManager.PauseTime(paused: true);
 			GameManager.instance.gamePaused = true;
 			isCurrentMenu = true;
 			SoundPlayer.instance.PlaySound(openPauseSound);
@@ -232,13 +232,13 @@ public class InGameUIManager : MenuControllerBase
 				yield return null;
 			}
 			SaveFeedBackGameObject.SetActive(true);
-			MainManager.instance.EnterMenu(activate: true);
+			MainManager.instance.EnterMenu(enter: true);
 		}
 		else
 		{
 			// Closing reverses the order: menu input goes off first, and gameplay input and time
 			// come back only after the backdrop is gone.
-			MainManager.instance.EnterMenu(activate: false);
+			MainManager.instance.EnterMenu(enter: false);
 			SoundPlayer.instance.PlaySound(closePauseSound);
 			SaveFeedBackGameObject.SetActive(false);
 			menu.Close(doAnimations);
@@ -248,7 +248,7 @@ public class InGameUIManager : MenuControllerBase
 			}
 			yield return StartCoroutine(CloseBackgroundCoroutine());
 			GameManager.instance.playersManager.EnableInputs(enable: true);
-			GameManager.instance.timeManager.PauseTime(pause: false);
+			GameManager.instance.timeManager.PauseTime(paused: false);
 			GameManager.instance.gamePaused = false;
 			isCurrentMenu = false;
 		}
@@ -259,7 +259,7 @@ public class InGameUIManager : MenuControllerBase
 	private IEnumerator OpenEndGameUICoroutine()
 	{
 		GameManager.instance.playersManager.EnableInputs(enable: false);
-		GameManager.instance.timeManager.PauseTime(pause: true);
+		GameManager.instance.timeManager.PauseTime(paused: true);
 		GameManager.instance.gamePaused = true;
 		timeCounterUI.count = false;
 		yield return StartCoroutine(OpenBackgroundCoroutine());
@@ -277,7 +277,7 @@ public class InGameUIManager : MenuControllerBase
 	public void UpdateBossTimeBonus(float value)
 	{
 		// Formatted once and shared by every player's boss display.
-		string value2 = StringUtilities.FormatScore((long)value, timeBonusStringBuilder);
+		string value2 = StringUtilities.FormatScore((long)value, timeBonusStringBuilder, StringUtilities.PtsSize.small);
 		for (int i = 0; i < playerUIs.Length; i++)
 		{
 			playerUIs[i].bossUI.UpdateTimeBonus(value2);

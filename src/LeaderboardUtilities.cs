@@ -5,12 +5,12 @@ public class LeaderboardUtilities
 {
     /// <summary>
     /// Returns the board name for a mode, index and player count, or null after a warning when the
-    /// index or count is out of range. Any mode other than Arcade is treated as infinite and
+    /// index or count is out of range. Any mode other than Story is treated as infinite and
     /// ignores the index.
     /// </summary>
     public static string GetLeaderboardName(LeaderboardGameMode leaderboardGameMode, int leaderboardIndex, int playersCount)
     {
-        bool isArcadeLeaderboard = leaderboardGameMode == LeaderboardGameMode.Arcade;
+        bool isArcadeLeaderboard = leaderboardGameMode == LeaderboardGameMode.Story;
 
         if (isArcadeLeaderboard)
         {
@@ -88,7 +88,7 @@ public class LeaderboardUtilities
 
     public static double GetPackedScore(LeaderboardGameMode leaderboardGameMode, long score, Difficulty difficulty, int levelReached)
     {
-        bool isArcadeLeaderboard = leaderboardGameMode == LeaderboardGameMode.Arcade;
+        bool isArcadeLeaderboard = leaderboardGameMode == LeaderboardGameMode.Story;
 
         if (isArcadeLeaderboard)
         {
@@ -149,7 +149,7 @@ public class LeaderboardUtilities
             gamePageEntry.playerName = leader.Uid;
             gamePageEntry.position = leader.Position;
 
-            bool isArcadeLeaderboard = leaderboardGameMode == LeaderboardGameMode.Arcade;
+            bool isArcadeLeaderboard = leaderboardGameMode == LeaderboardGameMode.Story;
 
             if (isArcadeLeaderboard)
             {

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Serialization;
-using Functions;
 
 /// <summary>
 /// Drives level scrolling, picks which block comes next, and blends scroll speed from triggers and

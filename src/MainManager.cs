@@ -286,7 +286,7 @@ public class MainManager : MonoBehaviour
             UnlockShip(7);
 
             // unlock infinite mode
-            if (difficultyIndex >= (int)Difficulty.Hardcore)
+            if (difficultyIndex >= (int)Difficulty.BlackHole)
             {
                 if (SaveManager.instance.progression.infiniteModeUnlocked == false)
                 {

@@ -71,7 +71,7 @@ public class MobData : ScriptableObject
         {
             suicideBoulettesCount = 0;
         }
-        else if (MainManager.instance.difficulty < Difficulty.Black)
+        else if (MainManager.instance.difficulty < Difficulty.BlackHole)
         {
             suicideBoulettesCount = Mathf.CeilToInt(startLifeBase / 4.0f);
         }

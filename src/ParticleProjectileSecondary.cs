@@ -25,7 +25,7 @@ public sealed class ParticleProjectileSecondary : ParticleProjectile
 		// secondary emitter, which must be set.
 		if (secondaryData.bounceLayerMask.value == (secondaryData.bounceLayerMask.value | 1 << other.layer))
 		{
-			if (secondaryData.bounceType == BounceType.ReflectDirection)
+			if (secondaryData.bounceType == BounceType.none)
 			{
 				Vector3 dir = particleCollisionEvent.normal;
 

@@ -28,7 +28,7 @@ public class SteamAchievementUnlocker : MonoBehaviour
         {
             // Infinite mode only counts at Black or higher, and only for levels 1, 3 and 6. Other
             // indices grant nothing.
-            if (MainManager.instance.difficulty >= Difficulty.Black)
+            if (MainManager.instance.difficulty >= Difficulty.BlackHole)
             {
                 if (levelIndex == 1)
                 {
@@ -107,7 +107,7 @@ public class SteamAchievementUnlocker : MonoBehaviour
             SteamStatsAndAchievements.instance.UnlockAchievement(SteamAchievement.AchievementsNames.StoryExpert);
         }
 
-        if (difficulty >= Difficulty.Black)
+        if (difficulty >= Difficulty.BlackHole)
         {
             SteamStatsAndAchievements.instance.UnlockAchievement(SteamAchievement.AchievementsNames.StoryBlackHole);
         }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Unity;
 
 /// <summary>
 /// Screen effect that feeds a switch amount and the player's viewport position into a per-instance

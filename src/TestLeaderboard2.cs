@@ -18,7 +18,7 @@ public class TestLeaderboard2 : MonoBehaviour
     public int                                  randomScoresCount;
     public int                                  randomScoresPlayersCount;
     public int                                  randomScoresLeaderboardIndex= 0;
-    public LeaderboardGameMode                  randomScoresGameMode        = LeaderboardGameMode.Endless;
+    public LeaderboardGameMode                  randomScoresGameMode        = LeaderboardGameMode.Infinite;
 
     [Space]
     public LeaderboardEntry[]                   leaderboardEntries          = null;
@@ -29,7 +29,7 @@ public class TestLeaderboard2 : MonoBehaviour
     public string                               leaderboardName             = null;
     public int                                  pageSize                    = 0;
     public int                                  pageIndex                   = 0;
-    public LeaderboardGameMode                  leaderboardGameMode         = LeaderboardGameMode.Endless;
+    public LeaderboardGameMode                  leaderboardGameMode         = LeaderboardGameMode.Infinite;
     public bool                                 getScores                   = false;
     public string                               playerName                  = null;
     public bool                                 getPlayer                   = false;
@@ -123,16 +123,16 @@ public class TestLeaderboard2 : MonoBehaviour
             entry.leaderboardGameMode = leaderboardGameMode;
             entry.playersCount = playersCount;
 
-            // Endless entries have no level (-1) and a random difficulty. The int overload of
+            // Story entries have no level (-1) and a random difficulty. The int overload of
             // Random.Range excludes 5, so values run from 0 to 4.
-            if(leaderboardGameMode == LeaderboardGameMode.Endless)
+            if(leaderboardGameMode == LeaderboardGameMode.Story)
             {
                 entry.levelReached = -1;
                 entry.difficulty = (Difficulty)Random.Range(0, 5);
             }
             else
             {
-                // Other modes get a level from 0 to 99 and always use BlackHole difficulty.
+                // Infinite entries get a level from 0 to 99 and always use BlackHole difficulty.
                 entry.levelReached = Random.Range(0, 100);
                 entry.difficulty = Difficulty.BlackHole;
             }

@@ -1,5 +1,4 @@
 using UnityEngine.UI;
-using I2.Loc;
 using UnityEngine;
 
 public class TradButtons : MonoBehaviour {

@@ -219,7 +219,7 @@ public class UILogo : MonoBehaviour
         bgBack.SetActive(false);
         bgFrontCanvasGroup.alpha = 1f;
 
-        MainManager.instance.EnterMenu(playSound: true);
+        MainManager.instance.EnterMenu(enter: true);
         menuToOpen.Open(true);
     }
 

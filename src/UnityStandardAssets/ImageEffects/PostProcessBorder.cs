@@ -6,6 +6,8 @@ namespace UnityStandardAssets.ImageEffects
 	[ExecuteInEditMode]
 	public class PostProcessBorder : PostProcessBase
 	{
+		enum BorderPass { BlurHorizontal, BlurVertical }
+
 		public delegate void EnablePostProcessBorderEvent(bool isActive);
 		public static event EnablePostProcessBorderEvent OnEnablePostProcessBorder;      
 		/// <summary>

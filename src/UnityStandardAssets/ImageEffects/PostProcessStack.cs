@@ -10,6 +10,8 @@ namespace UnityStandardAssets.ImageEffects
 	[ExecuteInEditMode]
 	public class PostProcessStack : PostProcessBase
 	{
+		enum BloomPass { DownSample, BlurHorizontal, BlurVertical, ComputeBokeh, Final }
+
 		[SerializeField]
 		private Camera replacementCamera;
 

@@ -1,0 +1,57 @@
+// Stand-in for the Rewired input library (Rewired namespace): its enums and the controller
+// template interfaces that src/Rewired/IFlightPedalsTemplate.cs extends.
+namespace Rewired
+{
+    public enum ControllerType
+    {
+        Keyboard = 0,
+        Mouse = 1,
+        Joystick = 2,
+        Custom = 20
+    }
+
+    public enum ControllerElementType
+    {
+        Axis = 0,
+        Button = 1
+    }
+
+    public enum InputActionType
+    {
+        Axis = 0,
+        Button = 1
+    }
+
+    public enum AxisRange
+    {
+        Full = 0,
+        Positive = 1,
+        Negative = 2
+    }
+
+    public enum Pole
+    {
+        Positive = 0,
+        Negative = 1
+    }
+
+    public enum UpdateLoopType
+    {
+        Update = 0
+    }
+
+    public enum InputActionEventType
+    {
+        ButtonJustPressed,
+        AxisActive,
+        AxisInactive
+    }
+
+    public interface IControllerTemplate
+    {
+    }
+
+    public interface IControllerTemplateAxis
+    {
+    }
+}
