@@ -22,8 +22,7 @@ public class IntroMenu : MenuControllerBase
     public void SetController(int controller)
     {
         RewiredManager.instance.SetPlayerControllerFirstTime(controller);
-        // Both controller and difficulty choices lead to menu 3, the ready screen.
-        GoToMenu(3, true);
+        GoToMenu(2, true);
     }
 
     public void SetDifficulty(int difficulty)

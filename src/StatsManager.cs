@@ -140,6 +140,7 @@ public class StatsManager : MonoBehaviour
             savedStats = new SavedStats();
         }
 
+        SavePaths.CheckAndCreateSaveDirectory();
         File.WriteAllText(SavePaths.statsSavePath, JsonUtility.ToJson(savedStats));
     }
 

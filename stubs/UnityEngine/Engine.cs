@@ -49,6 +49,12 @@ namespace UnityEngine
         /// <summary>Empties the world: every object, scene, coroutine and time counter (the host's fresh start).</summary>
         public static void Reset(string firstSceneName = "Logo")
         {
+            foreach (GameObject go in gameObjects.Where(g => !g.destroyed && g.transform.parent == null).ToList())
+            {
+                try { DestroyNow(go); }
+                catch (Exception) { }
+            }
+            Application.ResetQuit();
             gameObjects.Clear(); coroutines.Clear(); destroyQueue.Clear();
             awoken.Clear(); enabledCalled.Clear(); started.Clear(); Exceptions.Clear();
             Time.time = Time.deltaTime = Time.unscaledTime = Time.unscaledDeltaTime = Time.fixedTime = Time.fixedUnscaledTime = 0f;
@@ -297,7 +303,8 @@ namespace UnityEngine
             var co = new Coroutine(owner, routine);
             coroutines.Add(co);
             Advance(co);
-            return co;
+            // A coroutine that ended without yielding gives no handle, as in the engine.
+            return co.done ? null : co;
         }
 
         internal static void StopCoroutine(Coroutine co)

@@ -306,8 +306,9 @@ namespace UnityEngine
         }
 
         // The engine's serializer never leaves a serialized string, array, list or [Serializable] class null.
-        internal static void FillSerializedDefaults(object target)
+        internal static void FillSerializedDefaults(object target, int depth = 0)
         {
+            if (depth > 7) return;
             foreach (FieldInfo f in SerializedFields(target.GetType()))
             {
                 if (f.GetValue(target) != null || f.FieldType.IsValueType) continue;
@@ -317,9 +318,10 @@ namespace UnityEngine
                 else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(target, Activator.CreateInstance(t));
                 else if (t.IsSerializable && !typeof(Object).IsAssignableFrom(t) && !t.IsAbstract && !t.IsInterface && !typeof(Delegate).IsAssignableFrom(t))
                 {
-                    object value = Activator.CreateInstance(t, true);
+                    object value = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                        ? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
                     f.SetValue(target, value);
-                    FillSerializedDefaults(value);
+                    FillSerializedDefaults(value, depth + 1);
                 }
             }
         }
