@@ -263,8 +263,18 @@ namespace Example
             switch (scene)
             {
                 case "MainMenu": MakeMainMenuScene(); break;
+                case "LoadingBase": case "LoadingLevel": MakeLoadingScene(scene); break;
+                case "InGameUI": MakeInGameUIScene(); break;
+                case "Credits": MakeCreditsScene(); break;
+                default: if (LevelScenes.Contains(scene)) MakeLevelScene(scene); break;
             }
         }
+
+        // Each scene's filling lives in its own file.
+        partial void MakeLoadingScene(string scene);
+        partial void MakeInGameUIScene();
+        partial void MakeCreditsScene();
+        partial void MakeLevelScene(string scene);
     }
 
     /// <summary>The host's eye on a menu: prints when it opens and closes (checked at the end of each frame).</summary>
