@@ -97,12 +97,18 @@ public class SaveManager : MonoBehaviour
 
         BinaryFormatter binaryFormatter = new BinaryFormatter();
 
-        SavePaths.CheckAndCreateSaveDirectory();
-        SaveReadWrite.WriteSavedFile(SavePaths.standardDirectory, SavePaths.preferencesSavePath, binaryFormatter, preferences);
-        SaveReadWrite.WriteSavedFile(SavePaths.cloudDirectory, SavePaths.progressionSavePath, binaryFormatter, progression);
-        SaveReadWrite.WriteSavedFile(SavePaths.cloudDirectory, SavePaths.scoreSavePath, binaryFormatter, savedScore);
-
-        saveCoroutine = null;
+        try
+        {
+            SavePaths.CheckAndCreateSaveDirectory();
+            SaveReadWrite.WriteSavedFile(SavePaths.standardDirectory, SavePaths.preferencesSavePath, binaryFormatter, preferences);
+            SaveReadWrite.WriteSavedFile(SavePaths.cloudDirectory, SavePaths.progressionSavePath, binaryFormatter, progression);
+            SaveReadWrite.WriteSavedFile(SavePaths.cloudDirectory, SavePaths.scoreSavePath, binaryFormatter, savedScore);
+        }
+        finally
+        {
+            // A failed write still ends this save, so later saves and loads aren't blocked.
+            saveCoroutine = null;
+        }
 
         if (OnSave != null)
         {
