@@ -8,8 +8,18 @@ namespace Example
         public int Language = 0;
         public int Controller = 0;
         public int Difficulty = 1;
+        public int Players;
+        public bool Infinite;
+        public int Level;
+        public int CheckPoint;
+        public int[] Ships = new int[0];
         public bool Verbose = true;
         public bool ShowGameLog;
+        public string Tool;
+        public int Leaderboard;
+        public int LeaderboardTab;
+        public float Fly;
+        public string[] OptionsJobs = new string[0];
 
         public static Options Parse(string[] args)
         {
@@ -23,8 +33,18 @@ namespace Example
                     case "--language": o.Language = int.Parse(Next()); break;
                     case "--controller": o.Controller = int.Parse(Next()); break;
                     case "--difficulty": o.Difficulty = int.Parse(Next()); break;
+                    case "--players": o.Players = int.Parse(Next()); break;
+                    case "--infinite": o.Infinite = true; break;
+                    case "--level": o.Level = int.Parse(Next()); break;
+                    case "--checkpoint": o.CheckPoint = int.Parse(Next()); break;
+                    case "--ships": o.Ships = Array.ConvertAll(Next().Split(','), int.Parse); break;
                     case "--quiet": o.Verbose = false; break;
                     case "--log": o.ShowGameLog = true; break;
+                    case "--tool": o.Tool = Next(); break;
+                    case "--leaderboard": o.Leaderboard = int.Parse(Next()); break;
+                    case "--leaderboard-tab": o.LeaderboardTab = int.Parse(Next()); break;
+                    case "--fly": o.Fly = float.Parse(Next(), System.Globalization.CultureInfo.InvariantCulture); break;
+                    case "--options": o.OptionsJobs = Next().Split(','); break;
                     default: throw new ArgumentException("unknown option " + a);
                 }
             }
@@ -34,8 +54,26 @@ namespace Example
         public const string Help = @"usage: dotnet run --project example -- [options]
   --language N    first launch: 0 English, 1 French, 2 German, 3 Spanish
   --controller N  first launch: 0 keyboard, 1 mouse, 2 gamepad
-  --difficulty N  first launch: the difficulty's index
+  --difficulty N  the difficulty's index (0 Easy, 1 Normal, 2 Hard, 3 Expert, 4 BlackHole): first launch and new run
+  --players N     after the main menu, a new run with N players (1-4: each past the first gets a gamepad;
+                  past 2 the players menu's secret code is entered first)
+  --infinite      the new run in infinite mode (once unlocked) instead of story
+  --level N       the new run's level (0-6; story mode)
+  --checkpoint N  the new run's starting checkpoint
+  --ships A,B     each player's ship index (default 0)
+  --fly S         in the level of the new run, fly for S seconds of game time: fire, switch layer, print
+                  score, lives (deaths, shield) and checkpoint
+  --options A,B   from the main menu, before any run, use the options menus: audio (volume slider,
+                  German), screen (a resolution left to revert, then one confirmed), keys (player 1's shoot
+                  to Q, switch to P refused), cheats (god mode, unlock all)
   --log           also print the game's own log
+  --tool NAME     from the main menu, open a developer tool's or demo screen's scene and use it
+                  (TestLeaderboard2, SoundMixTool, SoundTesterTool, DynamicMusicTest, ScreenShooter,
+                  CheckLayerUsage, PerformanceMonitoring, ForceFrameRate, DisplayBuildInfos, UILoadingDemoEnd,
+                  UILoadingDemoSteamEnd, StartDemo, PostProcess, UISounds, SecretSong)
+  --leaderboard N at the end (back to the main menu), open the leaderboard for N players (1 or 2) and
+                  print its page: the player's page, the player's row marked *
+  --leaderboard-tab N  the leaderboard's tab: 0-6 a level, 7 infinite mode (default 0)
   --quiet         print only the summary";
     }
 }

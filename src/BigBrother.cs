@@ -11,6 +11,7 @@ public class BigBrother : MonoBehaviour
     private bool enableBigBrother;
 
     private bool bigBrotherAsFinishedSendingDatas;
+    private Coroutine sendDatasCoroutine;
 
     public static BigBrother instance;
 
@@ -22,8 +23,7 @@ public class BigBrother : MonoBehaviour
 
             bigBrotherAsFinishedSendingDatas = false;
 
-            // While subscribed, every quit is refused until sending completes, so SendDatasAndQuit
-            // must run for the game to close.
+            // While subscribed, a quit is refused and starts the send, which quits once complete.
             if (enableBigBrother == true)
             {
                 Application.wantsToQuit += WantsToQuit;
@@ -41,7 +41,9 @@ public class BigBrother : MonoBehaviour
 
     private bool WantsToQuit()
     {
-        return bigBrotherAsFinishedSendingDatas;
+        bool finished = bigBrotherAsFinishedSendingDatas;
+        SendDatasAndQuit(StatsManager.instance.savedStats.levelsPlayTime1P, StatsManager.instance.savedStats.levelsPlayTime2P, StatsManager.instance.savedStats.totalTime);
+        return finished;
     }
 
     public void SendDatasAndQuit(double[] levelsPlayTime1P, double[] levelsPlayTime2P, double totalTime)
@@ -52,9 +54,9 @@ public class BigBrother : MonoBehaviour
         }
 
         // Repeated quit requests do not start a second send.
-        if (bigBrotherAsFinishedSendingDatas == false)
+        if (bigBrotherAsFinishedSendingDatas == false && sendDatasCoroutine == null)
         {
-            StartCoroutine(SendDatasAndQuitCoroutine(levelsPlayTime1P, levelsPlayTime2P, totalTime));
+            sendDatasCoroutine = StartCoroutine(SendDatasAndQuitCoroutine(levelsPlayTime1P, levelsPlayTime2P, totalTime));
         }
     }
 

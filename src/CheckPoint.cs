@@ -44,8 +44,9 @@ public class CheckPoint : MonoBehaviour
 	private void OnEnable()
 	{
 		GameManager.OnCheckPointEnter += OnCheckPointEnter;
-		// Syncs the animator when enabled, since an event raised while disabled was missed.
-		OnCheckPointEnter();
+		// Syncs the animator when enabled, since an event raised while disabled was missed; not
+		// before Initialize, which sets checkID.
+		if (trsf != null) OnCheckPointEnter();
 	}
 
 	private void OnDisable()

@@ -102,7 +102,7 @@ public class InGameUIManager : MenuControllerBase
 	/// </summary>
 	private void OnOverlay(bool isActive)
 	{
-		if (isActive)
+		if (isActive && !GameManager.instance.gamePaused)
 		{
 			OnPause();
 		}

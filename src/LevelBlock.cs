@@ -74,10 +74,8 @@ public class LevelBlock : MonoBehaviour
             }
             else
             {
-                // This branch keeps layer2's own y and z from layer1, and layer1's from layer2,
-                // while the x values are swapped.
-                layer2.position = new Vector3(LevelManager.layer1Position.x, layer1.position.y, layer1.position.z);
-                layer1.position = new Vector3(LevelManager.layer2Position.x, layer2.position.y, layer2.position.z);
+                layer2.position = new Vector3(LevelManager.layer1Position.x, layer2.position.y, layer2.position.z);
+                layer1.position = new Vector3(LevelManager.layer2Position.x, layer1.position.y, layer1.position.z);
             }
         }
         else

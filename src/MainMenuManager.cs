@@ -77,9 +77,7 @@ public class MainMenuManager : MenuControllerBase
         titleIsOpened = false;
         isDark = false;
 
-        // Sets world position from the start vector, while the animations use anchoredPosition
-        // with the same vector.
-        titleRectTransform.position = titleStartPosition;
+        titleRectTransform.anchoredPosition = titleStartPosition;
     }
 
     public void Play()

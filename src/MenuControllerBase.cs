@@ -118,7 +118,7 @@ public class MenuControllerBase : MenuBase
         // The current menu must finish closing before the next one opens, so two sub-menus are
         // never both shown.
         MenuBase current = this.menus[this.currentIndex];
-        if (current.isOpen) { current.Close(animate); }
+        if (current != this && current.isOpen) { current.Close(animate); }
         while (current.isClosing) { yield return null; }
 
         // When the target is this controller itself, it is only recorded as the current index,

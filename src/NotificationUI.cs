@@ -57,6 +57,7 @@ public class NotificationUI : MonoBehaviour
     private void OnDisable()
     {
         NotificationManager.OnNotification -= OnNotification;
+        displayNotificationsCoroutine = null;
     }
 
     //  OnNotification

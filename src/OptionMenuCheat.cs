@@ -17,12 +17,6 @@ public class OptionMenuCheat : MenuBase
 
     bool setuping;
 
-    /// <summary>
-    /// Intentionally overrides the base initialization with nothing.
-    /// </summary>
-    public override void Initialize()
-    { }
-
     public override void Open(bool animate)
     {
         Setup();
@@ -59,6 +53,7 @@ public class OptionMenuCheat : MenuBase
         timeCounterToggle.isOn = preferences.showTimeCounter;
         // Speed is kept as a factor and shown as a percent: 1.0 becomes 100.
         gameSpeedSlider.value = preferences.gameSpeed * 100;
+        gameSpeedValue.text = gameSpeedSlider.value.ToString() + " %";
 
         setuping = false;
     }

@@ -254,12 +254,9 @@ public class OptionMenuKeysConfig : MenuBase
 
         RewiredManager.instance.SetInGameMouseSensitivity(player, count);
 
-        if (GameManager.instance != null)
+        if (GameManager.instance != null && player < GameManager.instance.playersManager.players.Length)
         {
-            foreach (PlayerManager playerManager in GameManager.instance.playersManager.players)
-            {
-                playerManager.playerShipController.cursor.cursorSensitivity = count;
-            }
+            GameManager.instance.playersManager.players[player].playerShipController.cursor.cursorSensitivity = count;
         }
     }
 
@@ -452,9 +449,7 @@ public class OptionMenuKeysConfig : MenuBase
             {
                 if (joy[i].GetAnyButton())
                 {
-                    // Stores the list index, which is later used both as an index into Joysticks
-                    // and as the controller id.
-                    controllerId = i;
+                    controllerId = joy[i].id;
                 }
             }
 
@@ -464,7 +459,7 @@ public class OptionMenuKeysConfig : MenuBase
         // Cancel is locked once a gamepad is found, so the rest of the sequence completes.
         cancelJoystickDetectionButton.interactable = false;
 
-        pressAnyButtonText.text = ReInput.controllers.Joysticks[controllerId].name;
+        pressAnyButtonText.text = ReInput.controllers.GetJoystick(controllerId).name;
         gamepadNameText.text = pressAnyButtonText.text;
         gamepadDetectionText.text = joystickDetected;
 

@@ -85,6 +85,9 @@ public class OverClock : MonoBehaviour, IUpdatable
     /// </summary>
     public void DoUpdate()
     {
+        // The always-overclocked cheat arms the gauge again whenever it is not armed.
+        if (!isReady && SaveManager.instance.preferences.alwaysOverclocked && playerManager.isReady) EnableOverClock();
+
         if (overClock > 0)
         {
             if (!isReady)

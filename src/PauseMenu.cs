@@ -22,9 +22,13 @@ public class PauseMenu : MenuBase
 		isOpening = true;
 		if (animate)
 		{
-			// Without animation the menu opens at once, leaving scale and alpha untouched from
-			// Initialize.
 			yield return StartCoroutine(ShowCoroutine());
+		}
+		else
+		{
+			// Without animation the menu opens at once, shown in full.
+			pauseMenuTrsf.localScale = Vector3.one;
+			canvasGroup.alpha = 1f;
 		}
 		OnOpen();
 		yield return null;

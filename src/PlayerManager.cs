@@ -220,7 +220,7 @@ public class PlayerManager : MonoBehaviour, IDamageable
     #region IDamageble Interface
     public void Hit(int damages, HitType hitType, Owner owner)
     {
-        if (!isReady) return;
+        if (!isReady || SaveManager.instance.preferences.godMode) return;
 
         // InstaKill and AoeOverClock skip invulnerability and the shield and kill outright.
         if (hitType == HitType.InstaKill || hitType == HitType.AoeOverClock)

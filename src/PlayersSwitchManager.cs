@@ -4,14 +4,10 @@ public class PlayersSwitchManager : MonoBehaviour
 {
     private PlayerManager[] players;
     private int playersCount;
-    private static float switchPositionComparator;
 
     public void Initialize()
     {
         players = GameManager.instance.playersManager.players;
-        // A player with an x position below half the layer distance counts as switched; with a
-        // layer distance of 20 the line is at x = 10.
-        switchPositionComparator = LevelManager.layersDistance.x / 2;
         playersCount = players.Length;
     }
 
@@ -65,10 +61,12 @@ public class PlayersSwitchManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Only valid after Initialize has set the comparator; before that it compares against 0.
+    /// A position below half the layer distance counts as switched; with a layer distance of 20
+    /// the line is at x = 10. Valid as soon as LevelManager.Initialize has set the layers, before
+    /// the first blocks are enabled.
     /// </summary>
     public static bool GetSwitchStatFromPosition(float xposition)
     {
-        return (xposition < switchPositionComparator);
+        return (xposition < LevelManager.layersDistance.x / 2);
     }
 }

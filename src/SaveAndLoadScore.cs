@@ -82,6 +82,7 @@ public class SaveAndLoadScore : MonoBehaviour
     {
         if (MainManager.instance.playersCount > 2)
         {
+            OnGetLeader(null);
             return;
         }
 

@@ -35,6 +35,7 @@ public class SoundManager : MonoBehaviour
     private Coroutine stopMusicCoroutine;
     private Coroutine changeMusicCoroutine;
     private Coroutine fadeSoundVolumeCoroutine;
+    private Coroutine fadeMainVolumeCoroutine;
     private Coroutine setSoundPitchCoroutine;
     private Coroutine setMusicCutOffFrequencyCoroutine;
 
@@ -111,11 +112,11 @@ public class SoundManager : MonoBehaviour
 
     public void SetMainVolume(float volume, float duration)
     {
-        if(fadeSoundVolumeCoroutine != null)
+        if(fadeMainVolumeCoroutine != null)
         {
-            StopCoroutine(fadeSoundVolumeCoroutine);
+            StopCoroutine(fadeMainVolumeCoroutine);
         }
-        fadeSoundVolumeCoroutine = StartCoroutine(FadeMainVolumeCoroutine(volume, duration));
+        fadeMainVolumeCoroutine = StartCoroutine(FadeMainVolumeCoroutine(volume, duration));
     }
 
     private void StartMusic(AudioClip mainClip, AudioClip secondaryClip, float duration)
@@ -359,6 +360,6 @@ public class SoundManager : MonoBehaviour
             yield return null;
         }
         mainAudioMixer.SetFloat(mainVolumeString, MathUtilities.LinearToDecibel(targetVolume));
-        fadeSoundVolumeCoroutine = null;
+        fadeMainVolumeCoroutine = null;
     }
 }

@@ -86,6 +86,10 @@ public class SoundMixTool : MonoBehaviour
 
             volumesTexts[i] = GameObject.Instantiate(textGameObject, volumesTextRoot).GetComponent<TextMeshProUGUI>();
             volumesTexts[i].text = soundDatas[i].volume.ToString();
+
+            volumesSliders[i] = GameObject.Instantiate(volumeSliderGameObject, volumeSlidersRoot).GetComponent<Slider>();
+            volumesSliders[i].value = soundDatas[i].volume;
+            volumesSliders[i].onValueChanged.AddListener(delegate { SetSoundVolume(index); });
         }
     }
 

@@ -113,6 +113,7 @@ public sealed class SoundPlayer : MonoBehaviour
 
                     audioSourcesLastID[i] = id;
                     audioSourcesByID[id].Add(i);
+                    CleanUpFadeCoroutines(i);
 
                     return i;
                 }
@@ -284,8 +285,7 @@ public sealed class SoundPlayer : MonoBehaviour
         if (audioSourcecIndex >= 0)
         {
             Coroutine coroutine = StartCoroutine(PlaySoundFadeInCoroutine(audioSourcecIndex, data, fadeIn));
-            // Dictionary.Add throws if this index already has a fade-in; the steal path clears it,
-            // but a free source whose fade-in still runs keeps its entry.
+            // GetAvalaibleAudioSource cleared any fade left on this index, so Add cannot throw.
             fadeInCoroutines.Add(audioSourcecIndex, coroutine);
             return audioSourcecIndex;
         }

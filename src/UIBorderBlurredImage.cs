@@ -24,9 +24,9 @@ public class UIBorderBlurredImage : MonoBehaviour
     //  OnEnable
     private void OnEnable()
     {
-        // Stored on each enable so it can be restored and used as the base for the blurred
-        // material.
-        originalMaterial = image.material;
+        // Stored on the first enable only, so a later enable while blurred keeps the true original
+        // to restore and to base the blurred material on.
+        if (originalMaterial == null) originalMaterial = image.material;
 
         UnityStandardAssets.ImageEffects.PostProcessBorder.OnEnablePostProcessBorder += OnEnablePostProcessBorder;
     }

@@ -99,7 +99,7 @@ public class UICheatCode : MonoBehaviour
         if(buttonPressed)
         {
             // The next step waits until the stick has gone back to the middle.
-            if(Mathf.Approximately(f1 + f2, 0.0f))
+            if(Mathf.Approximately(f1, 0.0f) && Mathf.Approximately(f2, 0.0f))
             {                
                 buttonPressed = false;
             }

@@ -1,7 +1,8 @@
 // Stand-in for the Rewired input library (Rewired namespace): the Rewired Input Manager component
 // that a scene holds (the game instantiates it from a prefab). It starts ReInput, and each frame's
-// Update delivers the players' input event delegates. With several, the first one alive does the
-// work; when the last one is destroyed ReInput forgets its state (the next use reloads it).
+// Update raises the controller connection events, then delivers the players' input event delegates.
+// With several, the first one alive does the work; when the last one is destroyed ReInput forgets
+// its state (the next use reloads it).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -23,6 +24,7 @@ namespace Rewired
             {
                 return;
             }
+            ReInput.RaiseControllerEvents();
             foreach (Player player in new List<Player>(ReInput.AllPlayers))
             {
                 player.DispatchEvents(UpdateLoopType.Update);

@@ -26,6 +26,7 @@ namespace Rewired
         private static List<Player> allPlayers;
         private static Player systemPlayer;
         private static Controller lastActiveController;
+        private static readonly List<Action> pendingEvents = new List<Action>();
 
         private static readonly PlayerHelper playerHelper = new PlayerHelper();
         private static readonly ControllerHelper controllerHelper = new ControllerHelper();
@@ -72,20 +73,19 @@ namespace Rewired
             }
         }
 
-        // HOST: plugs in a joystick (ids count up from 0) and raises ControllerConnectedEvent.
+        // HOST: plugs in a joystick (ids count up from 0); ControllerConnectedEvent follows in Rewired's
+        // next update, as the device is found there.
         public static Joystick ConnectJoystick(string name)
         {
             Init();
             Joystick joystick = new Joystick(nextJoystickId++, name, Elements(ControllerType.Joystick));
             joysticks.Add(joystick);
-            if (ControllerConnectedEvent != null)
-            {
-                ControllerConnectedEvent(new ControllerStatusChangedEventArgs(joystick));
-            }
+            pendingEvents.Add(() => ControllerConnectedEvent?.Invoke(new ControllerStatusChangedEventArgs(joystick)));
             return joystick;
         }
 
-        // HOST: unplugs a joystick: it leaves every player, then ControllerDisconnectedEvent.
+        // HOST: unplugs a joystick: it leaves every player at once; ControllerDisconnectedEvent follows in
+        // Rewired's next update.
         public static void DisconnectJoystick(int joystickId)
         {
             Init();
@@ -104,9 +104,18 @@ namespace Rewired
             {
                 lastActiveController = null;
             }
-            if (ControllerDisconnectedEvent != null)
+            pendingEvents.Add(() => ControllerDisconnectedEvent?.Invoke(new ControllerStatusChangedEventArgs(joystick)));
+        }
+
+        // Rewired's update (the InputManager's Update) raises the connection events of the devices
+        // plugged or unplugged since the last one.
+        internal static void RaiseControllerEvents()
+        {
+            List<Action> events = new List<Action>(pendingEvents);
+            pendingEvents.Clear();
+            foreach (Action raise in events)
             {
-                ControllerDisconnectedEvent(new ControllerStatusChangedEventArgs(joystick));
+                raise();
             }
         }
 
@@ -149,6 +158,7 @@ namespace Rewired
         internal static void Shutdown()
         {
             InputMapper.StopAll();
+            pendingEvents.Clear();
             initialized = false;
         }
 

@@ -1,8 +1,8 @@
 // Stand-in for Steamworks.NET (Steamworks namespace), the C# binding of the Steam platform API:
 // sign-in from the environment (STEAM_ID, STEAM_NAME; STEAM_ID=0 means Steam is not running),
 // stats and achievements kept in memory, and callbacks/call results queued by the calls that
-// cause them and delivered by SteamAPI.RunCallbacks. The host raises the overlay event through
-// SteamFriends.HostSetOverlayActive.
+// cause them and delivered by SteamAPI.RunCallbacks. The store page opens the overlay; the host opens
+// or closes it as the user would through SteamFriends.HostSetOverlayActive.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -139,6 +139,11 @@ namespace Steamworks
         private DispatchDelegate func;
         private bool isRegistered;
 
+        static Callback()
+        {
+            SteamAPI.SessionEnded += registered.Clear;
+        }
+
         public static Callback<T> Create(DispatchDelegate func)
         {
             return new Callback<T>(func);
@@ -200,6 +205,11 @@ namespace Steamworks
         private static readonly Dictionary<ulong, WeakReference<CallResult<T>>> waiting = new Dictionary<ulong, WeakReference<CallResult<T>>>();
         private APIDispatchDelegate func;
         private SteamAPICall_t handle;
+
+        static CallResult()
+        {
+            SteamAPI.SessionEnded += waiting.Clear;
+        }
 
         public static CallResult<T> Create(APIDispatchDelegate func = null)
         {
@@ -265,6 +275,8 @@ namespace Steamworks
         private static readonly Queue<Action> pending = new Queue<Action>();
         private static ulong nextCall = 1;
 
+        // Shutdown ends the session: nothing registered before it is called back any more.
+        internal static event Action SessionEnded;
         internal static bool IsInitialized { get; private set; }
         internal static CSteamID User { get; private set; }
         internal static string PersonaName { get; private set; }
@@ -279,6 +291,7 @@ namespace Steamworks
                 id = 0;
             }
             SteamUserStats.EndSession();
+            SteamFriends.HostStoreRequestCount = 0;
             if (id == 0)
             {
                 IsInitialized = false;
@@ -296,6 +309,10 @@ namespace Steamworks
             IsInitialized = false;
             pending.Clear();
             SteamUserStats.EndSession();
+            if (SessionEnded != null)
+            {
+                SessionEnded();
+            }
         }
 
         /// <summary>Delivers the callbacks and call results queued before this call.</summary>
@@ -345,8 +362,8 @@ namespace Steamworks
 
     public static class SteamFriends
     {
-        // What the last ActivateGameOverlayToStore asked for, for the host to read.
-        public static int HostStoreRequestCount { get; private set; }
+        // What this session's ActivateGameOverlayToStore calls asked for, for the host to read.
+        public static int HostStoreRequestCount { get; internal set; }
         public static AppId_t HostLastStoreAppId { get; private set; }
         public static EOverlayToStoreFlag HostLastStoreFlag { get; private set; }
 
@@ -360,9 +377,10 @@ namespace Steamworks
             HostStoreRequestCount++;
             HostLastStoreAppId = nAppID;
             HostLastStoreFlag = eFlag;
+            HostSetOverlayActive(true);
         }
 
-        /// <summary>Host call: the overlay opened or closed; GameOverlayActivated_t follows at the next RunCallbacks.</summary>
+        /// <summary>Host call (the user opens or closes the overlay): GameOverlayActivated_t follows at the next RunCallbacks.</summary>
         public static void HostSetOverlayActive(bool active)
         {
             if (SteamAPI.IsInitialized)
@@ -392,21 +410,52 @@ namespace Steamworks
     }
 
     /// <summary>
-    /// The user's stats and achievements, kept in memory for the process. They can be read after
-    /// RequestCurrentStats has been answered (its UserStatsReceived_t delivered).
+    /// Stats and achievements: the servers keep each user's stored set; a session works on its own copy, got by
+    /// RequestCurrentStats (once its UserStatsReceived_t is delivered) and sent back by StoreStats.
     /// </summary>
     public static class SteamUserStats
     {
-        private static readonly Dictionary<string, int> intStats = new Dictionary<string, int>();
-        private static readonly Dictionary<string, float> floatStats = new Dictionary<string, float>();
-        private static readonly HashSet<string> achieved = new HashSet<string>();
+        private class UserStats
+        {
+            public readonly Dictionary<string, int> ints = new Dictionary<string, int>();
+            public readonly Dictionary<string, float> floats = new Dictionary<string, float>();
+            public readonly HashSet<string> achieved = new HashSet<string>();
+
+            public UserStats Copy()
+            {
+                UserStats copy = new UserStats();
+                foreach (KeyValuePair<string, int> p in ints)
+                {
+                    copy.ints[p.Key] = p.Value;
+                }
+                foreach (KeyValuePair<string, float> p in floats)
+                {
+                    copy.floats[p.Key] = p.Value;
+                }
+                copy.achieved.UnionWith(achieved);
+                return copy;
+            }
+        }
+
+        private static readonly Dictionary<ulong, UserStats> stored = new Dictionary<ulong, UserStats>();
         private static readonly List<string> unlockedSinceStore = new List<string>();
-        private static bool statsReceived;
+        private static UserStats current;
         private static bool percentagesReady;
 
         private static ulong GameID
         {
             get { return (ulong)new CGameID(SteamUtils.GetAppID()); }
+        }
+
+        private static UserStats Stored(ulong user)
+        {
+            UserStats stats;
+            if (!stored.TryGetValue(user, out stats))
+            {
+                stats = new UserStats();
+                stored[user] = stats;
+            }
+            return stats;
         }
 
         public static bool RequestCurrentStats()
@@ -419,7 +468,7 @@ namespace Steamworks
             callback.m_nGameID = GameID;
             callback.m_eResult = EResult.k_EResultOK;
             callback.m_steamIDUser = SteamUser.GetSteamID();
-            SteamAPI.Post(callback, () => statsReceived = true);
+            SteamAPI.Post(callback, () => current = Stored(callback.m_steamIDUser.m_SteamID).Copy());
             return true;
         }
 
@@ -430,7 +479,7 @@ namespace Steamworks
             {
                 return false;
             }
-            intStats.TryGetValue(pchName, out pData);
+            current.ints.TryGetValue(pchName, out pData);
             return true;
         }
 
@@ -441,7 +490,7 @@ namespace Steamworks
             {
                 return false;
             }
-            floatStats.TryGetValue(pchName, out pData);
+            current.floats.TryGetValue(pchName, out pData);
             return true;
         }
 
@@ -451,7 +500,7 @@ namespace Steamworks
             {
                 return false;
             }
-            intStats[pchName] = nData;
+            current.ints[pchName] = nData;
             return true;
         }
 
@@ -461,7 +510,7 @@ namespace Steamworks
             {
                 return false;
             }
-            floatStats[pchName] = fData;
+            current.floats[pchName] = fData;
             return true;
         }
 
@@ -472,7 +521,7 @@ namespace Steamworks
             {
                 return false;
             }
-            pbAchieved = achieved.Contains(pchName);
+            pbAchieved = current.achieved.Contains(pchName);
             return true;
         }
 
@@ -482,7 +531,7 @@ namespace Steamworks
             {
                 return false;
             }
-            if (achieved.Add(pchName))
+            if (current.achieved.Add(pchName))
             {
                 unlockedSinceStore.Add(pchName);
             }
@@ -495,24 +544,26 @@ namespace Steamworks
             {
                 return false;
             }
-            achieved.Remove(pchName);
+            current.achieved.Remove(pchName);
             unlockedSinceStore.Remove(pchName);
             return true;
         }
 
-        /// <summary>Answers with UserStatsStored_t, and UserAchievementStored_t for each achievement unlocked since the last store.</summary>
+        /// <summary>Keeps the session's values on the servers; answers with UserAchievementStored_t for each achievement
+        /// unlocked since the last store, then UserStatsStored_t.</summary>
         public static bool StoreStats()
         {
-            if (!SteamAPI.IsInitialized || !statsReceived)
+            if (!SteamAPI.IsInitialized || current == null)
             {
                 return false;
             }
+            stored[SteamAPI.User.m_SteamID] = current.Copy();
             foreach (string name in unlockedSinceStore)
             {
-                UserAchievementStored_t stored = new UserAchievementStored_t();
-                stored.m_nGameID = GameID;
-                stored.m_rgchAchievementName = name;
-                SteamAPI.Post(stored);
+                UserAchievementStored_t achievement = new UserAchievementStored_t();
+                achievement.m_nGameID = GameID;
+                achievement.m_rgchAchievementName = name;
+                SteamAPI.Post(achievement);
             }
             unlockedSinceStore.Clear();
             UserStatsStored_t callback = new UserStatsStored_t();
@@ -522,18 +573,27 @@ namespace Steamworks
             return true;
         }
 
-        /// <summary>Clears every stat, and the achievements too when asked.</summary>
+        /// <summary>Clears the user's stats, and the achievements too when asked, on the servers as well.</summary>
         public static bool ResetAllStats(bool bAchievementsToo)
         {
             if (!SteamAPI.IsInitialized)
             {
                 return false;
             }
-            intStats.Clear();
-            floatStats.Clear();
+            foreach (UserStats stats in new[] { current, Stored(SteamAPI.User.m_SteamID) })
+            {
+                if (stats != null)
+                {
+                    stats.ints.Clear();
+                    stats.floats.Clear();
+                    if (bAchievementsToo)
+                    {
+                        stats.achieved.Clear();
+                    }
+                }
+            }
             if (bAchievementsToo)
             {
-                achieved.Clear();
                 unlockedSinceStore.Clear();
             }
             return true;
@@ -551,7 +611,7 @@ namespace Steamworks
             return SteamAPI.PostResult(result, () => percentagesReady = true);
         }
 
-        /// <summary>The share of players holding the achievement; this store knows one player.</summary>
+        /// <summary>The share (0-100) of the users known to the servers whose stored achievements hold this one.</summary>
         public static bool GetAchievementAchievedPercent(string pchName, out float pflPercent)
         {
             pflPercent = 0;
@@ -559,7 +619,15 @@ namespace Steamworks
             {
                 return false;
             }
-            pflPercent = achieved.Contains(pchName) ? 100f : 0f;
+            int holders = 0;
+            foreach (UserStats stats in stored.Values)
+            {
+                if (stats.achieved.Contains(pchName))
+                {
+                    holders++;
+                }
+            }
+            pflPercent = stored.Count == 0 ? 0f : 100f * holders / stored.Count;
             return true;
         }
 
@@ -577,16 +645,17 @@ namespace Steamworks
             return pchKey == "hidden" ? "0" : "";
         }
 
-        // A new sign-in has to request the stats again.
+        // The session ends: what it did not store is lost, and a new sign-in has to request the stats again.
         internal static void EndSession()
         {
-            statsReceived = false;
+            current = null;
+            unlockedSinceStore.Clear();
             percentagesReady = false;
         }
 
         private static bool CanAccess(string pchName)
         {
-            return SteamAPI.IsInitialized && statsReceived && !string.IsNullOrEmpty(pchName);
+            return SteamAPI.IsInitialized && current != null && !string.IsNullOrEmpty(pchName);
         }
     }
 }

@@ -55,6 +55,7 @@ namespace UnityEngine
                 catch (Exception) { }
             }
             Application.ResetQuit();
+            FrameEnded = null;
             gameObjects.Clear(); coroutines.Clear(); destroyQueue.Clear();
             awoken.Clear(); enabledCalled.Clear(); started.Clear(); Exceptions.Clear();
             Time.time = Time.deltaTime = Time.unscaledTime = Time.unscaledDeltaTime = Time.fixedTime = Time.fixedUnscaledTime = 0f;

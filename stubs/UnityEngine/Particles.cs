@@ -41,12 +41,13 @@ namespace UnityEngine
         internal readonly List<ParticleCollisionEvent> collisionEvents = new List<ParticleCollisionEvent>();
         float emitAccumulator, playTime;
         bool playing, emitting;
-        internal MinMaxCurve startLifetimeValue = 5f, startSpeedValue = 5f, startSizeValue = 1f, rateValue = 10f;
-        internal MinMaxGradient startColorValue = new MinMaxGradient(Color.white);
-        internal int maxParticlesValue = 1000;
-        internal float durationValue = 5f, simulationSpeedValue = 1f, lifetimeLossValue, radiusScaleValue = 1f;
-        internal bool loopValue = true, playOnAwakeValue, emissionEnabled = true, collisionEnabled;
-        internal LayerMask collidesWithValue = -1;
+        // The modules' settings are serialized (kept by Instantiate), as the engine's are.
+        [SerializeField] internal MinMaxCurve startLifetimeValue = 5f, startSpeedValue = 5f, startSizeValue = 1f, rateValue = 10f;
+        [SerializeField] internal MinMaxGradient startColorValue = new MinMaxGradient(Color.white);
+        [SerializeField] internal int maxParticlesValue = 1000;
+        [SerializeField] internal float durationValue = 5f, simulationSpeedValue = 1f, lifetimeLossValue, radiusScaleValue = 1f;
+        [SerializeField] internal bool loopValue = true, playOnAwakeValue, emissionEnabled = true, collisionEnabled;
+        [SerializeField] internal LayerMask collidesWithValue = -1;
 
         public ParticleSystem()
         {
@@ -154,15 +155,25 @@ namespace UnityEngine
                 Vector3 from = p.position;
                 p.position += p.velocity * dt;
                 p.remainingLifetime -= dt;
+                // The particle meets the first collider along its path this step (or one it ends inside).
+                Vector2 to = p.position, seg = to - (Vector2)from;
+                Collider2D met = null;
+                float nearest = float.MaxValue;
+                Vector2 normal = -seg.normalized;
                 foreach (Collider2D c in colliders)
                 {
-                    Vector2 to = p.position, seg = to - (Vector2)from;
-                    RaycastHit2D hit = Physics2D.Raycast(from, seg, seg.magnitude, 1 << c.gameObject.layer);
-                    if (!(c.OverlapPoint(to) || (hit && hit.collider == c))) continue;
-                    collisionEvents.Add(new ParticleCollisionEvent { intersection = hit && hit.collider == c ? new Vector3(hit.point.x, hit.point.y, from.z) : p.position, normal = hit.normal, velocity = p.velocity, colliderComponent = c });
-                    if (!hitObjects.Contains(c.gameObject)) hitObjects.Add(c.gameObject);
+                    Vector2 n = -seg.normalized;
+                    float t = seg.sqrMagnitude > 0f ? Physics2D.RayDistance(from, seg.normalized, c, out n) : -1f;
+                    if (t < 0f || t > seg.magnitude) { if (!c.OverlapPoint(to)) continue; t = seg.magnitude; n = -seg.normalized; }
+                    if (t >= nearest) continue;
+                    nearest = t; met = c; normal = n;
+                }
+                if (met != null)
+                {
+                    Vector2 at = (Vector2)from + seg.normalized * nearest;
+                    collisionEvents.Add(new ParticleCollisionEvent { intersection = new Vector3(at.x, at.y, from.z), normal = normal, velocity = p.velocity, colliderComponent = met });
+                    if (!hitObjects.Contains(met.gameObject)) hitObjects.Add(met.gameObject);
                     p.remainingLifetime -= p.startLifetime * lifetimeLossValue;
-                    break;
                 }
                 if (p.remainingLifetime <= 0f) live.RemoveAt(i);
                 else live[i] = p;

@@ -31,10 +31,10 @@ namespace UnityEngine
         float? rotationTarget;
         public Vector2 velocity { get; set; }
         public float angularVelocity { get; set; }
-        public float gravityScale { get; set; } = 1f;
-        public RigidbodyType2D bodyType { get; set; }
+        [field: SerializeField] public float gravityScale { get; set; } = 1f;
+        [field: SerializeField] public RigidbodyType2D bodyType { get; set; }
         public bool isKinematic { get => bodyType == RigidbodyType2D.Kinematic; set => bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
-        public bool simulated { get; set; } = true;
+        [field: SerializeField] public bool simulated { get; set; } = true;
         public Vector2 position { get => transform.position; set => transform.position = new Vector3(value.x, value.y, transform.position.z); }
         public float rotation { get => transform.eulerAngles.z; set => transform.rotation = Quaternion.Euler(0f, 0f, value); }
         public void MovePosition(Vector2 p) => moveTarget = p;
@@ -54,8 +54,8 @@ namespace UnityEngine
 
     public abstract class Collider2D : Behaviour
     {
-        public bool isTrigger { get; set; }
-        public Vector2 offset { get; set; }
+        [field: SerializeField] public bool isTrigger { get; set; }
+        [field: SerializeField] public Vector2 offset { get; set; }
         public Rigidbody2D attachedRigidbody => gameObject.GetComponentInParent<Rigidbody2D>();
         internal bool Live => !destroyed && enabledValue && gameObject.activeInHierarchy;
         internal Vector2 Center => transform.TransformPoint(offset);
@@ -82,21 +82,21 @@ namespace UnityEngine
 
     public class CircleCollider2D : Collider2D
     {
-        public float radius { get; set; } = 0.5f;
+        [field: SerializeField] public float radius { get; set; } = 0.5f;
         internal override float WorldRadius => radius * Mathf.Max(Scale.x, Scale.y);
         internal override Vector2 HalfExtents => Vector2.zero;
     }
 
     public class BoxCollider2D : Collider2D
     {
-        public Vector2 size { get; set; } = Vector2.one;
+        [field: SerializeField] public Vector2 size { get; set; } = Vector2.one;
         internal override float WorldRadius => 0f;
         internal override Vector2 HalfExtents => Vector2.Scale(size, Scale) * 0.5f;
     }
 
     public class CapsuleCollider2D : Collider2D
     {
-        public Vector2 size { get; set; } = Vector2.one;
+        [field: SerializeField] public Vector2 size { get; set; } = Vector2.one;
         internal override float WorldRadius => 0f;
         internal override Vector2 HalfExtents => Vector2.Scale(size, Scale) * 0.5f;
     }
@@ -247,7 +247,7 @@ namespace UnityEngine
         }
 
         // Distance along the ray to the shape, or -1; the normal at the entry point.
-        static float RayDistance(Vector2 origin, Vector2 dir, Collider2D c, out Vector2 normal)
+        internal static float RayDistance(Vector2 origin, Vector2 dir, Collider2D c, out Vector2 normal)
         {
             normal = -dir;
             float r = c.WorldRadius;

@@ -14,7 +14,7 @@ namespace UnityEngine.SceneManagement
         internal readonly int handle;
         internal Scene(int handle) { this.handle = handle; }
         SceneManager.SceneRecord Record => SceneManager.Find(handle);
-        public string name => handle == DontDestroyOnLoadHandle ? "DontDestroyOnLoad" : Record?.name;
+        public string name => handle == DontDestroyOnLoadHandle ? "DontDestroyOnLoad" : SceneManager.NameOf(handle);
         public int buildIndex => Record?.buildIndex ?? -1;
         public bool isLoaded => Record != null && Record.loaded;
         public bool IsValid() => Record != null || handle == DontDestroyOnLoadHandle;
@@ -43,10 +43,14 @@ namespace UnityEngine.SceneManagement
         public static int sceneCount => scenes.Count;
 
         internal static SceneRecord Find(int handle) => scenes.FirstOrDefault(s => s.handle == handle);
+        // A scene keeps its name once unloaded (sceneUnloaded handlers read it); handles are never reused.
+        static readonly Dictionary<int, string> names = new Dictionary<int, string>();
+        internal static string NameOf(int handle) => names.TryGetValue(handle, out string name) ? name : null;
 
         internal static void ResetScenes(string firstScene)
         {
             scenes.Clear(); pendingLoads.Clear(); pendingUnloads.Clear();
+            sceneLoaded = null; sceneUnloaded = null; activeSceneChanged = null;
             fillingHandle = 0;
             activeHandle = Add(firstScene).handle;
         }
@@ -56,6 +60,7 @@ namespace UnityEngine.SceneManagement
             if (!buildIndices.TryGetValue(name, out int index)) buildIndices[name] = index = buildIndices.Count;
             var record = new SceneRecord { handle = nextHandle++, name = name, buildIndex = index, loaded = true };
             scenes.Add(record);
+            names[record.handle] = name;
             return record;
         }
 
@@ -63,7 +68,7 @@ namespace UnityEngine.SceneManagement
 
         public static Scene GetActiveScene()
         {
-            if (Find(activeHandle) == null) ResetScenes("Main");
+            if (Find(activeHandle) == null) activeHandle = Add("Main").handle;
             return new Scene(activeHandle);
         }
 
