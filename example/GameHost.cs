@@ -156,6 +156,8 @@ namespace Example
             Make<StatsManager>("StatsManager", root.transform);
             Make("SteamStatsAndAchievements", root.transform).AddComponent(typeof(MainManager).Assembly.GetType("SteamStatsAndAchievements"));
             Make<SteamAchievementUnlocker>("SteamAchievementUnlocker", root.transform);
+            Make<SteamOverlayCallback>("SteamOverlayCallback", root.transform);
+            Make<SteamAchievementStats>("SteamAchievementStats", root.transform);
             Make<LeaderboardManager>("LeaderboardManager", root.transform);
             Make<SaveAndLoadScore>("SaveAndLoadScore", root.transform);
             Make<RewiredInstancier>("Rewired", root.transform)

@@ -397,14 +397,25 @@ namespace Example
             var weaponSpawner = Node<WeaponSpawner>("WeaponSpawner", pickup.layer1).Set("triggerPosition", 6f).Set("data", weaponItemData);
             weaponSpawner.transform.localPosition = new Vector3(2f, 2f, 0f);
 
-            phase0.levelBlocks = blocks.ToArray();
             phase0.loop = true;
+            var build = new LevelBuild { Scene = scene, Index = Array.IndexOf(LevelScenes, scene), Root = r, Game = game, Level = level, Phase = phase0, Blocks = blocks, CheckPoints = checkPoints, Block = Block, CheckPoint = CheckPointIn, Mobs = mobs };
+            AddMobsAndProps(build);
+            AddBoss00To03(build);
+            AddBoss04To06(build);
+            AddLevelEnd(build);
+            phase0.levelBlocks = blocks.ToArray();
             level.borderMaterial = new Material(Shader.Find("Border"));
             level.Set("dynamicMusics", new[] { new DynamicMusicPlayer.DynamicMusic { primaryMusic = Clip(scene + " music", 120f), secondaryMusic = Clip(scene + " music 2", 120f) } })
                 .Set("checkPoints", checkPoints.ToArray()).Set("levelPhases", new[] { phase0 }).Set("levelScrollings", scrollings)
                 .Set("layer1", layer1).Set("layer2", layer2).Set("changeSpeedCurve", Linear());
             root.SetActive(true);
         }
+
+        // What the other jobs add to a level, each in its own file (see LevelBuild).
+        partial void AddMobsAndProps(LevelBuild build);
+        partial void AddBoss00To03(LevelBuild build);
+        partial void AddBoss04To06(LevelBuild build);
+        partial void AddLevelEnd(LevelBuild build);
 
         RandomSoundData RandomSound(string name)
         {
@@ -519,5 +530,21 @@ namespace Example
                 .Set("pressAnyButton", Node("PressAnyButton", end.transform, true)).Set("pressAnyButtonSound", Sound("press any button"));
             return end;
         }
+    }
+
+    /// <summary>A level being filled: its scene and index, its managers, and its one phase's blocks (Block() adds one after the
+    /// others, CheckPoint(block, y) puts a checkpoint in a block). Builders add to it before the phase's blocks are set.</summary>
+    public class LevelBuild
+    {
+        public string Scene;
+        public int Index;
+        public Transform Root, Mobs;
+        public GameManager Game;
+        public LevelManager Level;
+        public LevelPhase Phase;
+        public List<LevelBlock> Blocks;
+        public List<CheckPoint> CheckPoints;
+        public Func<LevelBlock> Block;
+        public Action<LevelBlock, float> CheckPoint;
     }
 }

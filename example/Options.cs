@@ -16,6 +16,8 @@ namespace Example
         public bool Verbose = true;
         public bool ShowGameLog;
         public string Tool;
+        /// <summary>"tester": every level ends in the test boss (BossDestructionTester) instead of its own.</summary>
+        public string Boss;
         public int Leaderboard;
         public int LeaderboardTab;
         public float Fly;
@@ -40,6 +42,7 @@ namespace Example
                     case "--ships": o.Ships = Array.ConvertAll(Next().Split(','), int.Parse); break;
                     case "--quiet": o.Verbose = false; break;
                     case "--log": o.ShowGameLog = true; break;
+                    case "--boss": o.Boss = Next(); break;
                     case "--tool": o.Tool = Next(); break;
                     case "--leaderboard": o.Leaderboard = int.Parse(Next()); break;
                     case "--leaderboard-tab": o.LeaderboardTab = int.Parse(Next()); break;
@@ -66,6 +69,7 @@ namespace Example
   --options A,B   from the main menu, before any run, use the options menus: audio (volume slider,
                   German), screen (a resolution left to revert, then one confirmed), keys (player 1's shoot
                   to Q, switch to P refused), cheats (god mode, unlock all)
+  --boss tester   every level ends in the test boss (all its parts vulnerable) instead of its own
   --log           also print the game's own log
   --tool NAME     from the main menu, open a developer tool's or demo screen's scene and use it
                   (TestLeaderboard2, SoundMixTool, SoundTesterTool, DynamicMusicTest, ScreenShooter,

@@ -1,8 +1,9 @@
 // Stand-in for Steamworks.NET (Steamworks namespace), the C# binding of the Steam platform API:
 // sign-in from the environment (STEAM_ID, STEAM_NAME; STEAM_ID=0 means Steam is not running),
-// stats and achievements kept in memory, and callbacks/call results queued by the calls that
-// cause them and delivered by SteamAPI.RunCallbacks. The store page opens the overlay; the host opens
-// or closes it as the user would through SteamFriends.HostSetOverlayActive.
+// stats and achievements kept in memory per user (a session's changes kept by StoreStats), and
+// callbacks/call results queued by the calls that cause them and delivered by SteamAPI.RunCallbacks.
+// The store page opens the overlay; the host opens or closes it as the user would through
+// SteamFriends.HostSetOverlayActive.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -47,7 +47,6 @@ namespace Game.Tests
             using var launch = new Launch();
             GameHost host = launch.Boot();
             Assert.True(host.BootToMainMenu());
-            if (Object.FindObjectOfType<SteamOverlayCallback>() == null) Wiring.Make<SteamOverlayCallback>("SteamOverlayCallback", MainManager.instance.transform).gameObject.SetActive(true);
             Assert.True(host.StartLevel(1, Difficulty.Normal, 0));
             SteamFriends.HostSetOverlayActive(true);
             host.RunSeconds(0.5f);
