@@ -400,7 +400,8 @@ namespace Example
             phase0.loop = true;
             var build = new LevelBuild { Scene = scene, Index = Array.IndexOf(LevelScenes, scene), Root = r, Game = game, Level = level, Phase = phase0, Blocks = blocks, CheckPoints = checkPoints, Block = Block, CheckPoint = CheckPointIn, Mobs = mobs };
             AddMobsAndProps(build);
-            AddBoss00To03(build);
+            AddBoss00To01(build);
+            AddBoss02To03(build);
             AddBoss04To06(build);
             AddLevelEnd(build);
             phase0.levelBlocks = blocks.ToArray();
@@ -413,9 +414,12 @@ namespace Example
 
         // What the other jobs add to a level, each in its own file (see LevelBuild).
         partial void AddMobsAndProps(LevelBuild build);
-        partial void AddBoss00To03(LevelBuild build);
+        partial void AddBoss00To01(LevelBuild build);
+        partial void AddBoss02To03(LevelBuild build);
         partial void AddBoss04To06(LevelBuild build);
         partial void AddLevelEnd(LevelBuild build);
+        /// <summary>The bosses' UI (BossUI) in the in-game UI scene.</summary>
+        partial void AddToInGameUI(Transform canvas, InGameUIManager manager);
 
         RandomSoundData RandomSound(string name)
         {
@@ -468,8 +472,9 @@ namespace Example
             var pause = Make("PauseMenu", manager.transform, true).AddComponent<PauseMenu>();
             var resume = Button("Resume", pause.transform, manager.OnPause);
             var restart = Button("Restart", pause.transform, manager.RestartLevel);
+            var options = Button("Options", pause.transform, () => manager.GoToMenuWithAnimation(1));
             var leave = Button("Leave", pause.transform, manager.LeaveLevel);
-            pause.Set("canvasGroup", pause.gameObject.Add<CanvasGroup>()).Set("pauseMenuTrsf", pause.transform).Set("selectables", new Selectable[] { resume, restart, leave })
+            pause.Set("canvasGroup", pause.gameObject.Add<CanvasGroup>()).Set("pauseMenuTrsf", pause.transform).Set("selectables", new Selectable[] { resume, restart, options, leave })
                 .Set("firstObjectSelected", resume.gameObject);
             pause.gameObject.Add<MenuWatcher>().Init(this, "pause menu");
 
@@ -496,7 +501,8 @@ namespace Example
             notification.Set("notificationGameObject", notice).Set("text", Text("Text", notice.transform)).Set("trsf", notice.transform).Set("canvasGroup", notice.Add<CanvasGroup>())
                 .Set("duration", 2f).Set("flashTransform", flash.transform).Set("flashImage", flash.Add<Image>()).Set("openSoundData", Sound("notification"));
 
-            manager.Set("menus", new MenuBase[] { pause }).Set("doAnimations", false).Set("timeCounterUI", timeCounter).Set("uiBorders", borders).Set("playerUIPrefab", playerUIPrefab)
+            AddToInGameUI(canvas.transform, manager);
+            manager.Set("menus", new MenuBase[] { pause, MakeOptionsMenu(manager.transform, manager) }).Set("doAnimations", false).Set("timeCounterUI", timeCounter).Set("uiBorders", borders).Set("playerUIPrefab", playerUIPrefab)
                 .Set("endGameUI", MakeEndGameUI(canvas.transform)).Set("backgroundGameObject", background).Set("backgroundShadowLayoutElement", background.Add<LayoutElement>())
                 .Set("backgroundCanvasGroup", background.Add<CanvasGroup>()).Set("SaveFeedBackGameObject", saving)
                 .Set("openPauseSound", Sound("pause open")).Set("closePauseSound", Sound("pause close"));
