@@ -178,6 +178,7 @@ public class Boss02 : BossBase
 
 	public override void ResetBoss()
     {
+		base.ResetBoss();
         core1.trsf.localPosition = startPosition;
 		core2.trsf.localPosition = startPosition + switchoffset;
 		core1.spriteRenderer.color = new Color(0, 0, 0, 1);

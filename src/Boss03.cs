@@ -256,6 +256,7 @@ public class Boss03 : BossBase
             }
         }
 
+        startingPhase = 1;
         GameManager.instance.levelManager.ForceNextBlock(2, 0);
         GameManager.instance.levelManager.ChangeTargetSpeed(phase0CatchingLevelSpeed, 2);
         MainManager.instance.soundManager.dynamicMusicPlayer.CrossFade(2, 0);
@@ -280,9 +281,7 @@ public class Boss03 : BossBase
         // Weapon indices 0 to 3 of the rear section fire together.
         int[] _weaponIndexs = {0, 1, 2, 3};
 
-        // Held back during the boss intro UI. On a run that started at phase 0 this condition
-        // stays true, so the rear section only becomes vulnerable on runs that start at phase 1 or
-        // later.
+        // Held back during the boss intro UI.
         while (InGameUIManager.instance.IsInBossStartCoroutine() || startingPhase == 0)
         {
             coreBack.reactor.UpdateReactor(_speed);
@@ -336,6 +335,7 @@ public class Boss03 : BossBase
             yield return waitFixedUpdate;
         }
 
+        startingPhase = 2;
         GameManager.instance.levelManager.ForceNextBlock(4, 0);
 
         StartCoroutine(Phase2Coroutine());
@@ -351,8 +351,7 @@ public class Boss03 : BossBase
 
         int[] _weaponIndexs = new int[1];
 
-        // Same gate as in phase 1: on a run that started at phase 1 this loop never ends, so the
-        // core only becomes vulnerable on runs that start at phase 0 or 2.
+        // Same gate as in phase 1.
         while (InGameUIManager.instance.IsInBossStartCoroutine() || startingPhase == 1)
         {
             core.reactor.UpdateReactor(_speed);

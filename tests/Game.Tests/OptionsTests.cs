@@ -85,5 +85,21 @@ namespace Game.Tests
             Assert.True(ship.isAlive);
             Assert.Empty(Engine.Exceptions);
         }
+
+        [Fact]
+        public void TheOptionsOpenFromThePauseMenuAndCancelGoesBackToIt()
+        {
+            using var launch = new Launch();
+            GameHost host = launch.Boot();
+            Assert.True(host.BootToMainMenu());
+            Assert.True(host.StartLevel(1, Difficulty.Normal, 0, 0));
+            host.Press("P");
+            Assert.True(host.RunUntil(() => host.IsOpen("PauseMenu"), 3f));
+            host.Choose("Options");
+            Assert.True(host.RunUntil(() => host.IsOpen("OptionsHome"), 3f));
+            host.Press("Escape");
+            Assert.True(host.RunUntil(() => host.IsOpen("PauseMenu"), 3f));
+            Assert.Empty(Engine.Exceptions);
+        }
     }
 }
