@@ -398,7 +398,7 @@ namespace Example
             weaponSpawner.transform.localPosition = new Vector3(2f, 2f, 0f);
 
             phase0.loop = true;
-            var build = new LevelBuild { Scene = scene, Index = Array.IndexOf(LevelScenes, scene), Root = r, Game = game, Level = level, Phase = phase0, Blocks = blocks, CheckPoints = checkPoints, Block = Block, CheckPoint = CheckPointIn, Mobs = mobs };
+            var build = new LevelBuild { Scene = scene, Index = Array.IndexOf(LevelScenes, scene), Root = r, Game = game, Level = level, Phase = phase0, Phases = new List<LevelPhase> { phase0 }, Blocks = blocks, CheckPoints = checkPoints, Block = Block, CheckPoint = CheckPointIn, Mobs = mobs };
             AddMobsAndProps(build);
             AddBoss00To01(build);
             AddBoss02To03(build);
@@ -407,7 +407,7 @@ namespace Example
             phase0.levelBlocks = blocks.ToArray();
             level.borderMaterial = new Material(Shader.Find("Border"));
             level.Set("dynamicMusics", new[] { new DynamicMusicPlayer.DynamicMusic { primaryMusic = Clip(scene + " music", 120f), secondaryMusic = Clip(scene + " music 2", 120f) } })
-                .Set("checkPoints", checkPoints.ToArray()).Set("levelPhases", new[] { phase0 }).Set("levelScrollings", scrollings)
+                .Set("checkPoints", checkPoints.ToArray()).Set("levelPhases", build.Phases.ToArray()).Set("levelScrollings", scrollings)
                 .Set("layer1", layer1).Set("layer2", layer2).Set("changeSpeedCurve", Linear());
             root.SetActive(true);
         }
@@ -509,33 +509,6 @@ namespace Example
             title.gameObject.SetActive(true);
             root.SetActive(true);
         }
-
-        /// <summary>The end of level screen as InGameUIManager.Initialize needs it (its use is the level end's part).</summary>
-        EndGameUI MakeEndGameUI(Transform parent)
-        {
-            var end = Make("EndGameUI", parent, true).AddComponent<EndGameUI>();
-            T Block<T>(string name) where T : ScoreBlockBase
-            {
-                var block = Make(name, Prefabs, true).AddComponent<T>();
-                block.Set("trsf", block.transform).Set("scoreText", Text("Score", block.transform)).Set("killsText", Text("Kills", block.transform))
-                    .Set("openSound", Sound("block open")).Set("closeSound", Sound("block close")).Set("incrementScoreSound", Sound("increment")).Set("completeScoreSound", Sound("complete"));
-                if (block is ScoreBlockTotal)
-                    block.Set("deathText", Text("Deaths", block.transform)).Set("scoreLabelText", Text("Label", block.transform)).Set("currentBestText", Text("Best", block.transform)).Set("rankingText", Text("Ranking", block.transform))
-                        .Set("rankingCanvasGroup", Node<CanvasGroup>("RankingGroup", block.transform)).Set("newRecordFX", Node("NewRecord", block.transform));
-                else
-                    block.Set("deathsText", Text("Deaths", block.transform)).Set("playerShipImage", Image("Ship", block.transform));
-                block.gameObject.SetActive(true);
-                return block;
-            }
-            var endMenu = Make("EndMenu", end.transform, true).AddComponent<MenuBase>();
-            var noContinue = Make("EndMenuNoContinue", end.transform, true).AddComponent<MenuBase>();
-            end.Set("canvasGroup", end.gameObject.Add<CanvasGroup>()).Set("endMenu", endMenu).Set("endMenuNoContinue", noContinue)
-                .Set("scoreBlocksRoot", Node("ScoreBlocks", end.transform, true).transform).Set("scoreBlockTotalRoot", Node("Total", end.transform, true).transform)
-                .Set("playersScoreLayout", Node<VerticalLayoutGroup>("Layout", end.transform)).Set("scoreBlockTotalPrefab", Block<ScoreBlockTotal>("ScoreBlockTotal"))
-                .Set("scoreBlockTotalInfinitePrefab", Block<ScoreBlockTotalInfinite>("ScoreBlockTotalInfinite")).Set("scoreBlockPlayerPrefab", Block<ScoreBlockPlayer>("ScoreBlockPlayer"))
-                .Set("pressAnyButton", Node("PressAnyButton", end.transform, true)).Set("pressAnyButtonSound", Sound("press any button"));
-            return end;
-        }
     }
 
     /// <summary>A level being filled: its scene and index, its managers, and its one phase's blocks (Block() adds one after the
@@ -548,6 +521,8 @@ namespace Example
         public GameManager Game;
         public LevelManager Level;
         public LevelPhase Phase;
+        /// <summary>The level's phases, the first one's index 0 (a boss's ForceNextBlock names the others).</summary>
+        public List<LevelPhase> Phases;
         public List<LevelBlock> Blocks;
         public List<CheckPoint> CheckPoints;
         public Func<LevelBlock> Block;

@@ -21,6 +21,9 @@ namespace Example
         public int Leaderboard;
         public int LeaderboardTab;
         public float Fly;
+        public float Fight;
+        /// <summary>Finish the run's level (from its last checkpoint), go on level by level, through the credits to a new loop.</summary>
+        public bool Finish;
         public string[] OptionsJobs = new string[0];
 
         public static Options Parse(string[] args)
@@ -46,6 +49,8 @@ namespace Example
                     case "--tool": o.Tool = Next(); break;
                     case "--leaderboard": o.Leaderboard = int.Parse(Next()); break;
                     case "--leaderboard-tab": o.LeaderboardTab = int.Parse(Next()); break;
+                    case "--finish": o.Finish = true; break;
+                    case "--fight": o.Fight = float.Parse(Next(), System.Globalization.CultureInfo.InvariantCulture); break;
                     case "--fly": o.Fly = float.Parse(Next(), System.Globalization.CultureInfo.InvariantCulture); break;
                     case "--options": o.OptionsJobs = Next().Split(','); break;
                     default: throw new ArgumentException("unknown option " + a);
@@ -66,10 +71,17 @@ namespace Example
   --ships A,B     each player's ship index (default 0)
   --fly S         in the level of the new run, fly for S seconds of game time: fire, switch layer, print
                   score, lives (deaths, shield) and checkpoint
+  --finish        the new run starts at the level's last checkpoint (unless --checkpoint), then finishes the
+                  level (its boss, or the test boss with --boss tester), prints score, unlocks and the end
+                  screen, goes Next level by level; after the last level, the credits to the final menu
+                  and its new loop at the next difficulty (in infinite mode, the credits loop on by themselves)
   --options A,B   from the main menu, before any run, use the options menus: audio (volume slider,
                   German), screen (a resolution left to revert, then one confirmed), keys (player 1's shoot
                   to Q, switch to P refused), cheats (god mode, unlock all)
   --boss tester   every level ends in the test boss (all its parts vulnerable) instead of its own
+  --fight S       in the level of the new run (after --fly if given), fight its boss for up to S seconds of game
+                  time: follow the vulnerable part, switch to its layer, fire; print the fight (levels 0 to 4 end
+                  in Boss00 to Boss04; --checkpoint 9 starts at the boss; past level 0, unlock with --options cheats)
   --log           also print the game's own log
   --tool NAME     from the main menu, open a developer tool's or demo screen's scene and use it
                   (TestLeaderboard2, SoundMixTool, SoundTesterTool, DynamicMusicTest, ScreenShooter,

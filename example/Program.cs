@@ -23,9 +23,13 @@ namespace Example
                 Console.WriteLine($"options {job}: {(done ? "done" : "failed")}");
                 options &= done;
             }
+            if (host.options.Finish && host.options.CheckPoint == 0 && !host.options.Infinite) host.options.CheckPoint = 9;
             bool run = !menu || host.options.Players == 0 || host.PlayNewRun();
             if (menu && host.options.Players > 0) Console.WriteLine(run ? "the run started: level scene " + MainManager.GetCurrentSceneName() + " loaded and active" : "the run did not start");
             if (run && host.options.Players > 0 && host.options.Fly > 0) host.FlyLevel(host.options.Fly);
+            if (run && host.options.Players > 0 && host.options.Fight > 0) host.FightBoss(host.options.Fight);
+            bool finish = !run || !host.options.Finish || host.options.Players == 0 || host.FinishRun();
+            if (run && host.options.Finish && host.options.Players > 0) Console.WriteLine(finish ? $"finished: the new loop plays {MainManager.GetCurrentSceneName()} at {MainManager.instance.difficulty}" : "the run did not finish");
             bool tool = !menu || host.options.Tool == null || host.RunTool(host.options.Tool);
             if (host.options.Tool != null) Console.WriteLine($"tool {host.options.Tool}: {(tool ? "did its job" : "failed")}");
             bool board = !menu || host.options.Leaderboard == 0 || host.OpenLeaderboard(host.options.Leaderboard, host.options.LeaderboardTab);
@@ -33,6 +37,7 @@ namespace Example
             foreach (string f in Directory.GetFiles(Application.persistentDataPath, "*", SearchOption.AllDirectories))
                 Console.WriteLine($"  {Path.GetRelativePath(Application.persistentDataPath, f)} ({new FileInfo(f).Length} bytes)");
             foreach (Exception e in Engine.Exceptions) Console.WriteLine("error: " + e);
+            if (!finish) return 1;
             if (!tool) return 1;
             if (!board) return 1;
             if (!options) return 1;

@@ -700,7 +700,8 @@ public class Boss01 : BossBase
 
 		//Charge
 		float delay = phase2ChargeDelayDuration / GameManager.instance.difficultyFactor3;
-		while (value < phase2ChargeDelayDuration)
+		value = 0f;
+		while (value < delay)
 		{
 			currentRotationSpeed = Mathf.Lerp(phase2RotationSpeed, phase2ChargeRotationSpeed, accelerationCurve.Evaluate(value / delay));
 			value += Time.fixedDeltaTime;
@@ -841,7 +842,7 @@ public class Boss01 : BossBase
 		float value = 0f;
 		while (value < returnToCenterDuration)
 		{
-			trsf.localPosition = Vector3.Lerp(intialPosition, targetPosition, smoothCurve.Evaluate(value / 2f));
+			trsf.localPosition = Vector3.Lerp(intialPosition, targetPosition, smoothCurve.Evaluate(value / returnToCenterDuration));
 			trsf.Rotate(new Vector3(0f, 0f, currentRotationSpeed * Time.fixedDeltaTime));
 			yield return waitFixedUpdate;
 			value += Time.fixedDeltaTime;

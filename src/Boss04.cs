@@ -233,6 +233,7 @@ public sealed class Boss04 : BossBase
 	public override void ResetBoss()
 	{
 		base.ResetBoss();
+		oppositeBossWeaponManager.StopShootImmediate();
 
 		for (int i = 0; i < facesCount; i++)
 		{
@@ -627,9 +628,9 @@ public sealed class Boss04 : BossBase
 	{
 		inactiveFacesCount = GetInactiveFacesCount();
 
-		// The phase ends when six faces are inactive. Only the primary faces are counted, because
+		// The phase ends when every face is inactive. Only the primary faces are counted, because
 		// each mirror face is expected to match.
-		while (inactiveFacesCount < 6)
+		while (inactiveFacesCount < facesCount)
 		{
 			yield return null;
 
@@ -897,20 +898,20 @@ public sealed class Boss04 : BossBase
 
 		Vector3 diff = endPosition - startPosition;
 
-		Quaternion startRotation = root.rotation;
+		Quaternion startRotation = rotationTransform.localRotation;
 		Quaternion endRotation = startRotation;
 
 		// An X displacement turns the cube about Y, and a Y displacement turns it about X. The
 		// sign follows the direction of travel, so the cube appears to roll rather than slide. A
-		// roll with no X or Y change keeps the rotation.
+		// roll with no X or Y change keeps the rotation. The axes are the root's (applied on the left).
 		if (!Mathf.Approximately(diff.x, 0f))
 		{
-			endRotation *= Quaternion.AngleAxis(-90f * Mathf.Sign(diff.x), new Vector3(0f, 1f, 0f));
+			endRotation = Quaternion.AngleAxis(-90f * Mathf.Sign(diff.x), new Vector3(0f, 1f, 0f)) * endRotation;
 		}
 
 		else if (!Mathf.Approximately(diff.y, 0f))
 		{
-			endRotation *= Quaternion.AngleAxis(90f * Mathf.Sign(diff.y), new Vector3(1f, 0f, 0f));
+			endRotation = Quaternion.AngleAxis(90f * Mathf.Sign(diff.y), new Vector3(1f, 0f, 0f)) * endRotation;
 		}
 
 		SoundPlayer.instance.PlaySound(rotation03Sound);

@@ -45,7 +45,9 @@ public class Boss06Phase0SideKick : BossPartBase
         closedPosition.y += 5f;
         trsf.localPosition = closedPosition;
         spawnTransformStartPosition = spawnTransform.localPosition;
-        // The base result is ignored and startLife returned instead.
+        // Escorts come back every cycle and their life is not in the boss's total, so their hits
+        // stay off the gauge.
+        updateBossLifeGauge = false;
         return startLife;
     }
 

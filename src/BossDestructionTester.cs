@@ -2,7 +2,8 @@ using UnityEngine;
 using System.Collections;
 
 /// <summary>
-/// Test boss whose parts are all vulnerable from the start, for checking part destruction only.
+/// Test boss whose parts are all vulnerable from the start, for checking part destruction; the boss
+/// is destroyed with its last part.
 /// </summary>
 public class BossDestructionTester : BossBase
 {
@@ -14,13 +15,14 @@ public class BossDestructionTester : BossBase
         base.Initialize();
         for(int i = 0; i < parts.Length; ++i)
         {
-            parts[i].Initialize(this);
+            totalLife += parts[i].Initialize(this);
         }
     }
 
     public override void Enable()
     {
         base.Enable();
+        currentLife = totalLife;
 
         for(int i = 0; i < parts.Length; ++i)
         {
@@ -31,7 +33,7 @@ public class BossDestructionTester : BossBase
     }
 
     /// <summary>
-    /// Phase never ends; the loop only keeps the coroutine alive so the boss stays in this phase.
+    /// The phase ends when the parts' lives, summed into the gauge, are all gone.
     /// </summary>
     IEnumerator Phase1Coroutine()
     {
@@ -40,9 +42,10 @@ public class BossDestructionTester : BossBase
             parts[i].vulnerable = true;
         }
 
-        while(true)
+        while(currentLife > 0)
         {
             yield return null;
         }
+        DestroyBoss(Owner.none);
     }
 }

@@ -89,7 +89,8 @@ public class BossManagerBase : MonoBehaviour
 
     private void OnTimeBonusStart()
     {
-        StartCoroutine(TimeBonusCoroutine());
+        // Every player's BossUI raises the event: only the first starts the bonus countdown.
+        if (!bonusTimer) StartCoroutine(TimeBonusCoroutine());
     }
 
     public void StopTimeBonus()
@@ -112,6 +113,7 @@ public class BossManagerBase : MonoBehaviour
         // Also stops a shield drop or the bonus timer still running; timeBonus is not restored, so
         // a retry continues from the remaining bonus.
         StopAllCoroutines();
+        bonusTimer = false;
         bossIsActive = false;
     }
 

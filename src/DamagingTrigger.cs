@@ -4,12 +4,18 @@ using UnityEngine;
 
 /// <summary>
 /// Deals 1 damage to objects on the masked layers, at most once per cooldown for the whole trigger.
+/// Armed each time its level block is enabled; a LevelComponentTrigger can switch it on.
 /// </summary>
-public class DamagingTrigger : MonoBehaviour
+public class DamagingTrigger : LevelComponent
 {
-	public void Initialize()
+	public override void Enable()
 	{
 		this.coolDown = true;
+	}
+
+	public override void Activate()
+	{
+		this.active = true;
 	}
 
 	private void OnTriggerStay2D(Collider2D other)
@@ -24,12 +30,10 @@ public class DamagingTrigger : MonoBehaviour
 				if (component != null)
 				{
 					component.Hit(1, HitType.Shot, Owner.none);
+					this.coolDown = false;
+					base.StartCoroutine(this.CoolDownCoroutine());
 				}
 			}
-			// The cooldown starts on any stay contact, even one on an unmasked layer, which can
-			// block damage to a valid target in the same window.
-			this.coolDown = false;
-			base.StartCoroutine(this.CoolDownCoroutine());
 		}
 	}
 

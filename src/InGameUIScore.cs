@@ -224,6 +224,7 @@ public class InGameUIScore : MonoBehaviour
 			time += Time.deltaTime;
 			yield return null;
 		}
+		displayedScore = nextScore;
 		((TMP_Text)scoreText).text = StringUtilities.FormatScore(nextScore, scoreStringBuilder, StringUtilities.PtsSize.small);
 	}
 }

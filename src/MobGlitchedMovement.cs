@@ -47,8 +47,9 @@ public class MobGlitchedMovement : MobComponent
         {
             yield return new WaitForSeconds(Random.Range(data.frequency.x, data.frequency.y));
 
-            // Never jumps while a weapon is firing, so beams stay attached to the mob's position.
-            while(mob.CheckIfBlasting())
+            // Never jumps while a weapon is firing, so beams stay attached to the mob's position, nor
+            // off screen, so it is not teleporting when it leaves and is culled.
+            while(mob.CheckIfBlasting() || !mob.isInBounds)
             {
                 yield return null;
             }

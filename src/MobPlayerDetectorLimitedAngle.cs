@@ -24,9 +24,7 @@ public class MobPlayerDetectorLimitedAngle : MobPlayerDetector, IFixedUpdatable 
             return;
         }
 
-		// Checks the sign of the raw detectionRange, not rangeSquared, so a value set by
-		// SetRangeSquared does not switch on unlimited range here.
-		if (mob.data.detectionRange < 0f) {
+		if (rangeSquared < 0f) {
 			
 			inRange = true;
 			

@@ -104,9 +104,8 @@ public sealed class MovingObject : LevelComponent
             return;
         }
 
-        // Objects that are not enabled in the hierarchy wait for Activate before they start
-        // moving.
-        active = isActiveAndEnabled;
+        // Objects not active on enable wait for Activate before they start moving.
+        active = isActiveOnEnable;
         trsf.localPosition = startPosition;
         trsf.localScale = startScale;
         timer = 0.0f;

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Beam weapon: width grows over startShootDurtation while active and shrinks after, with scale,
+/// Beam weapon: width grows over startShootDurtation while active and shrinks over endShootDurtation after, with scale,
 /// sound and damage following power.
 /// </summary>
 public class RayProjectile : MonoBehaviour {
@@ -185,7 +185,7 @@ public class RayProjectile : MonoBehaviour {
 
 			if (power > 0f)
 			{
-				power = Mathf.Clamp01(power - Time.fixedDeltaTime / data.startShootDurtation);
+				power = Mathf.Clamp01(power - Time.fixedDeltaTime / data.endShootDurtation);
 
 				float currentWidth = power * data.width;
 				// While fading, damage area uses half the width, unlike the full width used while

@@ -63,14 +63,10 @@ public class SaveAndLoadScore : MonoBehaviour
 
     public IEnumerator SaveNewBestScoreCoroutine(ScoreManager.FinalScoreDatas finalScoreDatas)
     {
-        leaderReceived = false;
+        previousLeader = null;
 
-        SendScoreToLeaderboard(finalScoreDatas.totalScore);
-
-        while (!leaderReceived)
-        {
-            yield return null;
-        }
+        // Waits for the send itself, which may end without a look-up (no player or board name, a negative score).
+        yield return SendScoreToLeaderboard(finalScoreDatas.totalScore);
 
         GetCurrentBestScore();
         SetSavedLocalScore(finalScoreDatas);
@@ -78,12 +74,11 @@ public class SaveAndLoadScore : MonoBehaviour
         SaveManager.instance.Save();
     }
 
-    private void SendScoreToLeaderboard(long score)
+    private Coroutine SendScoreToLeaderboard(long score)
     {
         if (MainManager.instance.playersCount > 2)
         {
-            OnGetLeader(null);
-            return;
+            return null;
         }
 
         LeaderboardEntry entry = new LeaderboardEntry();
@@ -108,7 +103,7 @@ public class SaveAndLoadScore : MonoBehaviour
         entry.levelReached = DifficultyUtilities.GetInfiniteLevelReached();
         entry.leaderboardIndex = MainManager.GetCurrentLevelIndex();
 
-        LeaderboardManager.instance.StartCoroutine(LeaderboardManager.instance.SendScoreCoroutine(entry));
+        return LeaderboardManager.instance.StartCoroutine(LeaderboardManager.instance.SendScoreCoroutine(entry));
     }
 
 
@@ -184,7 +179,9 @@ public class SaveAndLoadScore : MonoBehaviour
             int difficultyOrLoopCount = 0;
             if (MainManager.instance.infiniteModeEnabled)
             {
-                leaderScore = LeaderboardUtilities.ConvertLeaderToLeaderboardPageEntry(previousLeader, LeaderboardGameMode.Infinite).score;
+                var infiniteEntry = LeaderboardUtilities.ConvertLeaderToLeaderboardPageEntry(previousLeader, LeaderboardGameMode.Infinite);
+                leaderScore = infiniteEntry.score;
+                difficultyOrLoopCount = infiniteEntry.levelReached;
             }
             else
             {

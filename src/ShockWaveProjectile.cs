@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// Draws an expanding ring from data.points scaled by the current range, and damages along the
-/// ring's segments on each fixed step while the width curve is above 0.5.
+/// ring's segments while the width curve is above 0.5, once per wave: the first hit closes the gate.
 /// </summary>
 public class ShockWaveProjectile : MonoBehaviour, IOwner
 {
@@ -206,6 +206,8 @@ public class ShockWaveProjectile : MonoBehaviour, IOwner
                     if (damageable != null)
                     {
                         damageable.Hit(data.damages, HitType.Shot, owner);
+                        canHit = false;
+                        break;
                     }
                 }
             }

@@ -104,7 +104,8 @@ public class UILoadingBase : MonoBehaviour
     protected IEnumerator UnloadLoadingCoroutine()
     {
         AsyncOperation asyncOperation = SceneManager.UnloadSceneAsync(loadingSceneName);
-        while (!asyncOperation.isDone)
+        // Null when a newer loading screen has already unloaded this one.
+        while (asyncOperation != null && !asyncOperation.isDone)
         {
             yield return null;
         }
