@@ -17,6 +17,8 @@ namespace Example
         {
             if (options.Boss == "tester") return;
             if (build.Index == 4) AddBoss04(build);
+            if (build.Index == 5) AddBoss05(build);
+            if (build.Index == 6) AddBoss06(build);
         }
 
         /// <summary>The boss's manager (Bosses.cs) and its block, the level's last; the level goes on scrolling at the boss when

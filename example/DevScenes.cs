@@ -59,7 +59,7 @@ namespace Example
                 case "PostProcess": devRoot = MakePostProcess(); break;
                 case "UISounds": devRoot = MakeUISounds(); break;
                 case "Logo": if (refillLogo) { refillLogo = false; MakeLogoScene(); } return;
-                default: return;
+                default: if ((devRoot = MakeLevelToolScene(scene)) == null) return; break;
             }
             devRoot.SetActive(true);
         }
@@ -113,7 +113,7 @@ namespace Example
                 case "PostProcess": return RunPostProcess();
                 case "UISounds": return RunUISounds();
                 case "SecretSong": return RunSecretSong();
-                default: throw new ArgumentException("unknown tool " + name + " (one of: " + string.Join(", ", Tools) + ")");
+                default: return RunLevelTool(name);
             }
         }
 

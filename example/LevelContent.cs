@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using static Example.Wiring;
@@ -23,6 +24,49 @@ namespace Example
             AddHazards(build);
             AddProps(build);
             AddPickups(build);
+            WatchMobsAndProps(build.Root);
+        }
+
+        /// <summary>Prints what the mobs, props and pickups do while the level lives: spawns, culls, breaks, switches, doors,
+        /// drops, weapons taken and ships unlocked.</summary>
+        void WatchMobsAndProps(Transform root)
+        {
+            var state = new Dictionary<Component, int>();
+            bool[] ships = null;
+            int weapon = -1;
+            void Check()
+            {
+                if (root == null) { Engine.FrameEnded -= Check; return; }
+                if (Time.frameCount % 5 != 0 || GameManager.instance == null || !GameManager.instance.gameStarted) return;
+                void Watch<T>(Func<T, int> value, Func<T, int, string> say) where T : Component
+                {
+                    foreach (T c in UnityEngine.Object.FindObjectsOfType<T>().Concat(state.Keys.OfType<T>()).Distinct().ToArray())
+                    {
+                        int v = c == null || !c.gameObject.activeInHierarchy ? 0 : value(c);
+                        if (state.TryGetValue(c, out int old) && old == v) continue;
+                        state[c] = v;
+                        string line = c == null ? null : say(c, v);
+                        if (line != null) Print(line);
+                    }
+                }
+                string At(Component c) => $"({c.transform.position.x:F1}, {c.transform.position.y:F1})";
+                Watch<Mob>(m => m.dying ? 2 : 1, (m, v) => v == 1 ? $"mob spawned: {m.name} at {At(m)}" : v == 0 && m.trsf.position.y < -9f ? $"mob left the screen: {m.name}" : null);
+                Watch<Destructible>(d => (int)d.Get("currentLife") > 0 ? 1 : 2, (d, v) => v == 2 ? $"{d.name} broken at {At(d)}" : null);
+                Watch<Commutator>(c => c.GetCurrentStat() ? 2 : 1, (c, v) => v == 2 ? $"{c.name} switched on" : null);
+                Watch<ActivableBase>(a => a.currentStat == a.onStat ? 2 : 1, (a, v) => v == 2 ? $"{a.name} {(a is ActivableDoor ? "opened" : "lit")}" : null);
+                Watch<CollectableItemBase>(i => 1, (i, v) => v == 1 ? $"{i.name.Replace("(Clone)", "")} appeared at {At(i)}" : null);
+                Watch<ShockWaveProjectile>(w => 1, (w, v) => v == 1 ? $"shock wave at {At(w)}" : null);
+                PlayerManager ship = GameManager.instance.playersManager.players.FirstOrDefault();
+                if (ship != null && ship.currentWeaponIndex != weapon)
+                {
+                    if (weapon >= 0) Print($"player 1 took ship {ship.currentWeaponIndex}'s weapon");
+                    weapon = ship.currentWeaponIndex;
+                }
+                bool[] now = SaveManager.instance.progression.ships;
+                for (int i = 0; ships != null && i < now.Length; i++) if (now[i] && !ships[i]) Print($"ship {i} unlocked");
+                ships = (bool[])now.Clone();
+            }
+            Engine.FrameEnded += Check;
         }
 
         void MakeMobPrefabs()
@@ -182,7 +226,7 @@ namespace Example
             }
             MobSpawner first = Wave("Wave1", -3f), second = Wave("Wave2", 3f);
 
-            var bomber = Mob<MobMovementOscillation, MobHitAOE>("Bomber", first.transform, Vector3.zero, MobData("Bomber", 2, 0.5f));
+            var bomber = Mob<MobMovementOscillation, MobHitAOE>("Bomber", first.transform, Vector3.zero, MobData("Bomber", 2, 2f));
             var oscillation = bomber.GetComponent<MobMovementOscillation>();
             oscillation.oscillationAmplitudes = new Vector3(1f, 0f, 1f);
             oscillation.oscillationSpeeds = new Vector2(2f, 0f);

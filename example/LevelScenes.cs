@@ -225,10 +225,11 @@ namespace Example
             var playerCamera = Make("PlayerCamera", Prefabs).AddComponent<PlayerCamera>();
             var movement = Node<CameraMovement>("Rig", playerCamera.transform).Set("referenceSize", 10f).Set("reactivity", 1f).Set("smoothing", 5f);
             var first = Node<Camera>("FirstCamera", movement.transform);
+            first.cullingMask = ~Mask(GameManager.playerLayers); // each player's own layer is added by its PlayerCamera
             var second = Node<Camera>("SecondCamera", movement.transform);
             var replacement = Node<Camera>("ReplacementCamera", first.transform);
-            var stack = first.gameObject.Add<PostProcessStack>().Set("postProcessCamera", first).Set("replacementCamera", replacement);
-            var border = first.gameObject.Add<PostProcessBorder>().Set("postProcessCamera", first);
+            var stack = first.gameObject.Add<PostProcessStack>().Set("postProcessCamera", first).Set("replacementCamera", replacement).Set("postProcessShader", Shader.Find("Hidden/PostProcessStack"));
+            var border = first.gameObject.Add<PostProcessBorder>().Set("postProcessCamera", first).Set("postProcessShader", Shader.Find("Hidden/PostProcessBorder"));
             var switchEffect = first.gameObject.Add<SwitchPostProcess>().Set("switchEffectMaterial", new Material(Shader.Find("Switch")));
             playerCamera.Set("postProcessStack", stack).Set("postProcessBorder", border).Set("firstCamera", first).Set("secondCamera", second)
                 .Set("switchPostProcess", switchEffect).Set("cameraMovement", movement).Set("cameraPrecull1", first.gameObject.Add<CameraPrecull>())
@@ -484,7 +485,7 @@ namespace Example
             var borderItem = Make("BorderItem", Prefabs, true).AddComponent<UIBorderItem>();
             borderItem.Set("rectTransform", borderItem.transform).Set("innerBorderLeft", Node("InnerLeft", borderItem.transform, true).transform)
                 .Set("innerBorderRight", Node("InnerRight", borderItem.transform, true).transform).Set("outerBorderLeft", Node("OuterLeft", borderItem.transform, true).transform)
-                .Set("outerBorderRight", Node("OuterRight", borderItem.transform, true).transform).Set("centerImage", Image("Center", borderItem.transform))
+                .Set("outerBorderRight", Node("OuterRight", borderItem.transform, true).transform).Set("centerImage", Blurred(Image("Center", borderItem.transform)))
                 .Set("borderImages", new[] { Image("Border", borderItem.transform) }).Set("maxBorderSize", 100f);
             borderItem.gameObject.SetActive(true);
             borders.Set("UIBorderItemPrefab", borderItem).Set("topBorderRectTransform", Node("Top", borders.transform, true).transform)

@@ -80,13 +80,16 @@ namespace Example
                   to Q, switch to P refused), cheats (god mode, unlock all)
   --boss tester   every level ends in the test boss (all its parts vulnerable) instead of its own
   --fight S       in the level of the new run (after --fly if given), fight its boss for up to S seconds of game
-                  time: follow the vulnerable part, switch to its layer, fire; print the fight (levels 0 to 4 end
-                  in Boss00 to Boss04; --checkpoint 9 starts at the boss; past level 0, unlock with --options cheats)
+                  time: follow the vulnerable part, switch to its layer, fire; print the fight (levels 0 to 5 end
+                  in Boss00 to Boss05; --checkpoint 9 starts at the boss; past level 0, unlock with --options cheats)
   --log           also print the game's own log
   --tool NAME     from the main menu, open a developer tool's or demo screen's scene and use it
                   (TestLeaderboard2, SoundMixTool, SoundTesterTool, DynamicMusicTest, ScreenShooter,
                   CheckLayerUsage, PerformanceMonitoring, ForceFrameRate, DisplayBuildInfos, UILoadingDemoEnd,
                   UILoadingDemoSteamEnd, StartDemo, PostProcess, UISounds, SecretSong)
+                  or, in a level: TradButtons (jump to level 0's end with 2 players, then to the credits),
+                  WeaponDamageTester (fire at the damage dummy), LevelCamera (2 players' split views, a 4:3
+                  window's following camera, the layer switch's post-process)
   --leaderboard N at the end (back to the main menu), open the leaderboard for N players (1 or 2) and
                   print its page: the player's page, the player's row marked *
   --leaderboard-tab N  the leaderboard's tab: 0-6 a level, 7 infinite mode (default 0)

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 
 namespace Example
@@ -15,6 +16,8 @@ namespace Example
             Console.WriteLine("save folder: " + SavePaths.standardDirectory);
             bool menu = host.BootToMainMenu();
             Console.WriteLine(menu ? "reached the main menu" : host.IsOpen("ConnectionFailMenu") ? "the platform sign-in failed: connection failed menu" : "did not reach the main menu");
+            if (menu) host.RunSeconds(4f);
+            if (menu) Console.WriteLine("music: " + string.Join(", ", ((AudioSource[])MainManager.instance.soundManager.dynamicMusicPlayer.Get("audioSources")).Where(a => a.isPlaying).Select(a => a.clip.name)));
             if (menu) Console.WriteLine($"language: {LocalizationManager.instance.GetCurrentLanguageName()}; the 'controls' text reads \"{LocalizationManager.instance.GetLocalizedText("controls", LocalizedTextType.UI)}\"");
             bool options = true;
             foreach (string job in menu ? host.options.OptionsJobs : new string[0])

@@ -71,7 +71,7 @@ namespace Example
                     Print(alive[i] ? $"player {i + 1} respawned at ({Ship(i).trsf.position.x:F1}, {Ship(i).trsf.position.y:F1})" : $"player {i + 1} died");
                 }
                 bool t = InGameUIManager.instance != null && InGameUIManager.instance.playerUIs.Any(ui => ui.tutoUI.Get("tutoCoroutine") != null);
-                if (t != tuto) { tuto = t; if (t) Print("tuto hint shown"); }
+                if (t != tuto) { tuto = t; if (t) Print("tuto hint shown: " + InGameUIManager.instance.playerUIs.Select(ui => ((TMPro.TextMeshProUGUI)ui.tutoUI.Get("tutoText")).text).FirstOrDefault()); }
                 if (game.gamePaused != paused) { paused = game.gamePaused; Print(paused ? "game paused" : "game resumed"); }
             }
             Engine.FrameEnded += Check;

@@ -22,7 +22,7 @@ namespace UnityEngine
         public bool orthographic { get; set; } = true;
         public float aspect => pixelHeight > 0 ? (float)pixelWidth / pixelHeight : 16f / 9f;
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
-        public int cullingMask { get; set; } = -1;
+        [field: SerializeField] public int cullingMask { get; set; } = -1; // kept by Instantiate, as the camera component's settings are
         public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.SolidColor;
         public Color backgroundColor { get; set; } = Color.black;
         public RenderTexture targetTexture { get; set; }
