@@ -99,6 +99,13 @@ namespace Example
             GameObject bouncing = Bullet("BouncingBullet", Mask(PlayerLayer, CatcherLayer), Mask(PlayerLayer, CatcherLayer, WallLayer), 5f).gameObject;
             bouncing.SetActive(false);
             var projectile = bouncing.GetComponent<ParticleProjectile>();
+            // It steers toward the nearest ship, drifts with the level and bursts at the end of its life.
+            var data = (ParticleProjectileData)projectile.Get("data");
+            data.followTarget = true;
+            data.followSpeed = 0.5f;
+            data.moveWithLevel = true;
+            data.lifeEndCallBack = true;
+            data.destroyFX = blastFXData;
             var secondary = Asset<ParticleProjectileSecondaryData>("Bounce");
             secondary.bounceLayerMask = Mask(WallLayer);
             secondary.bounceType = BounceType.refect;
@@ -218,13 +225,13 @@ namespace Example
             var waves = Node<MobSpawnerWaves>("Waves", block.layer1).Set("triggerPosition", 2f).Set("delayBetweenWaves", 0.5f)
                 .Set("startLevelSpeed", 1f).Set("startLevelSpeedDuration", 1f).Set("endLevelSpeed", 2f).Set("endLevelSpeedDuration", 1f);
             waves.transform.localPosition = new Vector3(0f, 6f, 0f);
-            MobSpawner Wave(string name, float x)
+            MobSpawner Wave(string name, float x, float y)
             {
                 var s = Node<MobSpawner>(name, waves.transform).Set("automatic", false).Set("delayBetweenActivations", 0.3f);
-                s.transform.localPosition = new Vector3(x, 0f, 0f);
+                s.transform.localPosition = new Vector3(x, y, 0f);
                 return s;
             }
-            MobSpawner first = Wave("Wave1", -3f), second = Wave("Wave2", 3f);
+            MobSpawner first = Wave("Wave1", -3f, 0f), second = Wave("Wave2", 3f, 5f);
 
             var bomber = Mob<MobMovementOscillation, MobHitAOE>("Bomber", first.transform, Vector3.zero, MobData("Bomber", 2, 2f));
             var oscillation = bomber.GetComponent<MobMovementOscillation>();
@@ -234,7 +241,7 @@ namespace Example
             glitch.collisionMask = Mask(WallLayer);
             glitch.checkOverlapRadius = 0.4f;
             glitch.distance = 1f;
-            glitch.frequency = new Vector2(0.3f, 0.3f);
+            glitch.frequency = new Vector2(0.05f, 0.05f);
             bomber.gameObject.Add<MobGlitchedMovement>().Set("data", glitch);
             var blast = Asset<AoeDamagesData>("BomberBlast");
             blast.hitType = HitType.Aoe;
@@ -265,13 +272,13 @@ namespace Example
             escort.GetComponent<MobMovementLinked>().Set("mobLinked", beamer).Set("mobLinkedRgdBody", beamer.GetComponent<Rigidbody2D>()).Set("smoothingPosition", 10f)
                 .Set("smoothingRotation", 10f).Set("delayBeforeDestroy", 0.5f);
             Transform escortCannon = Cannon(escort.transform, "Cannon");
-            var escortWeapons = Weapons<MobWeaponManagerAutoFire>(escort, escortCannon.gameObject.Add<MobParticleWeapon>().Set("cannons", new[] { escortCannon }).Set("shootRateBase", 1.5f)
-                .Set("bulletsPerShot", 1).Set("particleProjectile", bouncingBullet).Set("minimumShootRate", 0.3f));
+            var escortWeapons = Weapons<MobWeaponManagerAutoFire>(escort, escortCannon.gameObject.Add<MobParticleWeapon>().Set("cannons", new[] { escortCannon }).Set("shootRateBase", 2f)
+                .Set("bulletsPerShot", 1).Set("particleProjectile", bouncingBullet).Set("minimumShootRate", 2f));
             escortCannon.gameObject.Add<MobCannonMovementStepRotation>().Set("stepAngle", 45f).Set("shootDuration", 0.5f).Set("delayDuration", 0.5f).Set("rotationDuration", 0.3f)
                 .Set("mobWeaponManagerBase", escortWeapons);
             escort.gameObject.SetActive(true);
 
-            var chaser = Mob<MobMovementFollowDirection, MobHit>("Chaser", second.transform, new Vector3(-1.5f, 0.5f, 0f), MobData("Chaser", 1, 1.5f, d => { d.setDirectionTowardsPlayer = true; d.detectionRange = 6f; d.stopMovingWhenLoseTrack = true; }));
+            var chaser = Mob<MobMovementFollowDirection, MobHit>("Chaser", second.transform, new Vector3(-3f, 1f, 0f), MobData("Chaser", 1, 1f, d => { d.setDirectionTowardsPlayer = true; d.detectionRange = 6f; d.stopMovingWhenLoseTrack = true; }));
             Detector<MobPlayerDetector>(chaser);
             chaser.gameObject.SetActive(true);
 

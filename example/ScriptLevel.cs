@@ -112,7 +112,8 @@ namespace Example
                 Hold("Down Arrow", 0.5f);
                 Print(Status());
             }
-            while (Time.time < end && !Application.HasQuit)
+            // The flight ends with the given time, or when the level has ended (its end screen stops time).
+            while (Time.time < end && !Application.HasQuit && Time.timeScale > 0f)
             {
                 RunSeconds(Mathf.Min(3f, end - Time.time));
                 Print(Status());

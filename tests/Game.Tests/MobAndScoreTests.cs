@@ -46,7 +46,8 @@ namespace Game.Tests
             Mob hunter = Find<Mob>("Hunter");
             Assert.True(spawner.trsf.position.y <= 7f);
             Assert.Equal(spawner.trsf.position, hunter.trsf.position);
-            // Once active it sees the ship beyond its detection range (8) and comes toward it, then fires.
+            // Once active it sees the ship beyond its detection range (8) in its cone (its range is then unlimited), comes
+            // toward it and fires.
             Assert.True(host.RunUntil(() => hunter.isActivated, 2f));
             Assert.True((hunter.trsf.position - ship.trsf.position).magnitude > 8f);
             host.RunSeconds(0.1f);
@@ -73,6 +74,7 @@ namespace Game.Tests
             using var launch = new Launch();
             GameHost host = Start(launch, Mobs);
             host.Ship().shield.SetLife(9);
+            // The bomber glitches every 0.05 s; the second wave waits until it has left the screen.
             Assert.True(host.RunUntil(() => Find<Mob>("Bomber") != null, 20f));
             Mob bomber = Find<Mob>("Bomber");
             Assert.True(host.RunUntil(() => !bomber.gameObjectActive, 15f));
@@ -89,11 +91,12 @@ namespace Game.Tests
             GameHost host = Start(launch, Hazards);
             PlayerManager ship = host.Ship();
             ship.shield.SetLife(9);
+            // The damaging zone waits for its trigger line before it moves.
             Transform zone = GameObject.Find("DamagingZone").transform;
             host.RunSeconds(0.5f);
             Assert.Equal(5f, zone.localPosition.x, 2);
 
-            // The barrel between the two drones breaks under fire and its blast destroys both.
+            // The barrel beside the two drones breaks under fire and its blast destroys both.
             Assert.True(host.RunUntil(() => Object.FindObjectsOfType<Mob>().Count(m => m.isActivated) == 2, 3f));
             Fire(true);
             Assert.True(host.RunUntil(() => Score.kills[0] == 3, 5f));
@@ -141,6 +144,7 @@ namespace Game.Tests
             host.Hold("Right Arrow", 1.5f / 8f);
             host.Hold("Down Arrow", 1f);
             Assert.True(host.RunUntil(() => Score.scores[0] == 1100, 2f));
+            // The HUD's count-up ends on the score.
             var ui = InGameUIManager.instance.playerUIs[0].inGameUIScore;
             host.RunSeconds(0.5f);
             Assert.Equal(1100L, ui.Get("displayedScore"));
@@ -196,8 +200,10 @@ namespace Game.Tests
             NotificationManager.OnNotification += count;
             void Take<T>(int weapon) where T : CollectableItemBase
             {
-                Assert.True(host.RunUntil(() => Object.FindObjectOfType<T>() != null, 10f));
-                host.Hold(Object.FindObjectOfType<T>().transform.position.x > ship.trsf.position.x ? "Right Arrow" : "Left Arrow", Mathf.Abs(Object.FindObjectOfType<T>().transform.position.x - ship.trsf.position.x) / 8f);
+                T item = null;
+                Assert.True(host.RunUntil(() => (item = Object.FindObjectOfType<T>()) != null, 10f));
+                float dx = item.transform.position.x - ship.trsf.position.x;
+                host.Hold(dx > 0f ? "Right Arrow" : "Left Arrow", Mathf.Abs(dx) / 8f);
                 Assert.True(host.RunUntil(() => ship.currentWeaponIndex == weapon, 10f));
                 Assert.StartsWith(MainManager.instance.playerWeaponDatas[weapon].weapon.name, ship.playerWeaponManager.weapon.name);
             }
@@ -206,7 +212,8 @@ namespace Game.Tests
                 Assert.False(SaveManager.instance.progression.ships[1]);
                 Take<CollectableItemWeapon>(1);
                 Assert.True(SaveManager.instance.progression.ships[1]);
-                // The cycling weapon offers the unlocked ships: the ship waits on it for its first one.
+                // The cycling weapon shows the unlocked ships in turn: the ship waits on it until it shows the first one; then,
+                // after a death, the ship's weapon is picked again without a second unlock.
                 Take<CollectableItemWeaponCycling>(0);
                 ship.Hit(1, HitType.InstaKill, Owner.none);
                 Assert.True(host.RunUntil(() => ship.IsAliveAndReady(), 10f));
