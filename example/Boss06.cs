@@ -16,10 +16,12 @@ namespace Example
             var boss = Make<Boss06>("Boss06", build.Root);
             Transform t = boss.transform;
             Transform Child(string name, Transform parent, Vector3 at) { Transform c = Node(name, parent).transform; c.localPosition = at; return c; }
+            // A core's collider passes its hits to its phase (BossPartHit), set once the phase is made.
             Collider2D Box(Transform parent, string name, Vector3 at, float size)
             {
-                var box = BossBody(name, parent, at, new Vector2(size, size)).GetComponent<BoxCollider2D>();
-                return box;
+                GameObject body = BossBody(name, parent, at, new Vector2(size, size));
+                body.Add<BossPartHit>();
+                return body.GetComponent<BoxCollider2D>();
             }
             Boss06BigLaser Laser(string name, Transform parent)
             {
@@ -86,6 +88,7 @@ namespace Example
             phase0.sideKicks = new[] { sideKick };
             Part(phase0.Set("boss06Phase0Animation", animation0).Set("partsOn", on0).Set("partsOff", off0).Set("waitBeforeBigLaser", 0.5f).Set("mobSpawnBeforeSideKicksBigLaser", 2)
                 .Set("mobSpawnFrequencies", new Vector4(1f, 0.8f, 0.6f, 0.5f)), 30);
+            foreach (BossPartHit hit in phase0.GetComponentsInChildren<BossPartHit>(true)) hit.Set("bossPart", phase0);
             phase0.gameObject.SetActive(true);
 
             // Phase 1: two halves (four pieces a side, mirrored) with a hit box for the dive, laser ramps and mob spawners.
@@ -136,6 +139,7 @@ namespace Example
             Part(phase1.Set("boss06Phase1Animation", animation1).Set("laserGroupOn", LaserGroup("LasersOn", Vector3.zero)).Set("laserGroupOff", LaserGroup("LasersOff", Layer2Offset))
                 .Set("mobSpawnerOn", MobSpawner("MobsOn", phase1.transform)).Set("mobSpawnerOff", MobSpawner("MobsOff", phase1.transform)).Set("partsOn", on1).Set("partsOff", off1)
                 .Set("startingPosition1", new Vector3(0f, 12f, 0f)).Set("startingPosition2", new Vector3(0f, 4f, 0f)).Set("bigShootFrequency", 1f), 30);
+            foreach (BossPartHit hit in phase1.GetComponentsInChildren<BossPartHit>(true)) hit.Set("bossPart", phase1);
             phase1.gameObject.SetActive(true);
 
             // Phase 2: a core teleporting between the cells of a grid on each layer and firing grid patterns.
@@ -161,10 +165,14 @@ namespace Example
             coreBox.isTrigger = true;
             var phase2 = core2.Add<Boss06Phase2>();
             Transform stunCannon = Child("StunCannon", core2.transform, Vector3.zero);
+            BaseWeapon stunWeapon = BossWeapon("StunWeapon", stunCannon, 0.3f, (0f, -1f, 0f));
+            // A stunned core fires its stun weapon (weapon 0).
+            phase2.bossWeaponManager = core2.Add<BossWeaponManager>();
+            phase2.bossWeaponManager.weapons = new[] { stunWeapon };
             Part(phase2.Set("spriteRenderers", new[] { core2.Add<SpriteRenderer>() }).Set("colliders2D", new Collider2D[] { coreBox }).Set("gridManagerOn", gridOn).Set("gridManagerOff", gridOff)
                 .Set("mobSpawnerOn", MobSpawner("MobsOn", t)).Set("mobSpawnerOff", MobSpawner("MobsOff", t))
                 .Set("patternDatas", Enumerable.Range(0, 4).Select(i => Pattern("Boss06Pattern" + i, 2 + i)).ToArray())
-                .Set("teleportRandomCells", new[] { Cell(3, 6), Cell(1, 5), Cell(5, 5) }).Set("stunWeapon", BossWeapon("StunWeapon", stunCannon, 0.3f, (0f, -1f, 0f)))
+                .Set("teleportRandomCells", new[] { Cell(3, 6), Cell(1, 5), Cell(5, 5) }).Set("stunWeapon", stunWeapon)
                 .Set("stunCannonTransfrom", stunCannon).Set("teleportDelayBase", 2f).Set("teleportDelayIncrease", 1f).Set("stunDuration", 1f).Set("chargedPatternDuration", 0.5f)
                 .Set("secondaryPatternLifeRatio1", 0.75f).Set("secondaryPatternLifeRatio2", 0.5f).Set("secondaryPatternLifeRatio3", 0.25f)
                 .Set("teleportHitLayerMask", (LayerMask)Mask(PlayerLayer)).Set("destructionScale", new Vector3(2f, 2f, 1f)).Set("stunSoundVolumeIncrease", 0.1f)
@@ -173,7 +181,10 @@ namespace Example
             boss.Set("phase0", phase0).Set("phase1", phase1).Set("phase2", phase2).Set("phase2GameObject", phase2Object).Set("startPosition", new Vector3(0f, 12f, 0f))
                 .Set("waitBeforeSpawn", 0.5f).Set("waitDestruction", 1f);
             phase2Object.SetActive(true);
-            BossFight04To06(build, boss, 0f);
+            BossManagerBase manager = BossFight04To06(build, boss, 0f);
+            // Phase 2 changes to the boss's second music (BossManagerBase.ChangeMusic(1)).
+            var musics = (DynamicMusicPlayer.DynamicMusic[])manager.Get("dynamicMusics");
+            manager.Set("dynamicMusics", new[] { musics[0], new DynamicMusicPlayer.DynamicMusic { primaryMusic = Clip("Boss06 phase 2 music", 120f), secondaryMusic = Clip("Boss06 phase 2 music 2", 120f) } });
 
             // The end cinematic: the ships merge into a new boss that fires a grid pattern and knocks the old one away.
             var cinematic = Make<Boss06EndLevelCinematic>("Boss06EndLevelCinematic", build.Root);
