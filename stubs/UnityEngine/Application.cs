@@ -86,7 +86,6 @@ namespace UnityEngine
         public static int width { get; private set; } = 1920;
         public static int height { get; private set; } = 1080;
         public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
-        public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
         public static void SetResolution(int w, int h, FullScreenMode mode) { width = w; height = h; fullScreenMode = mode; }
         public static void SetResolution(int w, int h, FullScreenMode mode, int refreshRate) => SetResolution(w, h, mode);
         public static void SetResolution(int w, int h, bool fullscreen) => SetResolution(w, h, fullscreen ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed);
@@ -160,7 +159,6 @@ namespace UnityEngine
         public static void LogException(Exception e) => Write(LogType.Exception, e);
         public static void DrawLine(Vector3 a, Vector3 b, Color c) { }
         public static void DrawLine(Vector3 a, Vector3 b, Color c, float duration) { }
-        public static void DrawRay(Vector3 a, Vector3 d, Color c) { }
     }
 
     /// <summary>Public and [SerializeField] fields, arrays, lists and nested [Serializable] classes; a field
@@ -178,7 +176,6 @@ namespace UnityEngine
             return target;
         }
 
-        public static void FromJsonOverwrite(string json, object target) => Fill(target, JsonNode.Parse(json) as JsonObject);
 
         static IEnumerable<FieldInfo> Fields(Type type)
         {

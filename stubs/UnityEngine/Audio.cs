@@ -13,7 +13,6 @@ namespace UnityEngine
         public int frequency { get; set; } = 44100;
         public int samples => Mathf.RoundToInt(length * frequency);
         public int channels { get; set; } = 2;
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) => new AudioClip { name = name, length = (float)lengthSamples / frequency, channels = channels, frequency = frequency };
     }
 
     public class AudioSource : Behaviour
@@ -44,9 +43,6 @@ namespace UnityEngine
         public void Play() { if (clip == null) return; time = 0f; paused = false; isPlaying = true; }
         public void Stop() { isPlaying = false; paused = false; time = 0f; }
         public void Pause() { if (isPlaying) { isPlaying = false; paused = true; } }
-        public void UnPause() { if (paused) { paused = false; isPlaying = true; } }
-        public void PlayOneShot(AudioClip c) { }
-        public void PlayOneShot(AudioClip c, float volumeScale) { }
 
         static void AdvanceAll()
         {
@@ -72,7 +68,6 @@ namespace UnityEngine.Audio
         readonly Dictionary<string, float> floats = new Dictionary<string, float>();
         public bool SetFloat(string name, float value) { floats[name] = value; return true; }
         public bool GetFloat(string name, out float value) => floats.TryGetValue(name, out value);
-        public bool ClearFloat(string name) => floats.Remove(name);
     }
 
     public class AudioMixerGroup : Object

@@ -55,6 +55,7 @@ namespace UnityEngine
                 catch (Exception) { }
             }
             Application.ResetQuit();
+            Random.Reseed();
             FrameEnded = null;
             gameObjects.Clear(); coroutines.Clear(); destroyQueue.Clear();
             awoken.Clear(); enabledCalled.Clear(); started.Clear(); Exceptions.Clear();
@@ -426,20 +427,6 @@ namespace UnityEngine
         float end = -1f;
         public WaitForSecondsRealtime(float time) { waitTime = time; }
         public override bool keepWaiting { get { if (end < 0f) end = Time.unscaledTime + waitTime; if (Time.unscaledTime < end) return true; end = -1f; return false; } }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => !predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => predicate();
     }
 
     public class AsyncOperation : YieldInstruction

@@ -45,15 +45,6 @@ namespace UnityEngine
             float halfH = orthographicSize, halfW = orthographicSize * aspect;
             return new Vector3(local.x / (2f * halfW) + 0.5f, local.y / (2f * halfH) + 0.5f, local.z);
         }
-
-        public Vector3 ViewportToWorldPoint(Vector3 v)
-        {
-            float halfH = orthographicSize, halfW = orthographicSize * aspect;
-            return transform.TransformPoint(new Vector3((v.x - 0.5f) * 2f * halfW, (v.y - 0.5f) * 2f * halfH, v.z));
-        }
-
-        public Vector3 WorldToScreenPoint(Vector3 p) { Vector3 v = WorldToViewportPoint(p); return new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z); }
-        public Vector3 ScreenToWorldPoint(Vector3 s) => ViewportToWorldPoint(new Vector3(s.x / pixelWidth, s.y / pixelHeight, s.z));
     }
 
     public class Shader : Object
@@ -71,7 +62,6 @@ namespace UnityEngine
         public static float GetGlobalFloat(int id) => GetGlobalFloat(IdToName(id));
         public static void SetGlobalVector(string name, Vector4 value) => globalVectors[name] = value;
         public static void SetGlobalVector(int id, Vector4 value) => globalVectors[IdToName(id)] = value;
-        public static Vector4 GetGlobalVector(string name) => globalVectors.TryGetValue(name, out Vector4 v) ? v : Vector4.zero;
         public static void EnableKeyword(string keyword) => keywords.Add(keyword);
         public static void DisableKeyword(string keyword) => keywords.Remove(keyword);
         public static bool IsKeywordEnabled(string keyword) => keywords.Contains(keyword);
@@ -149,8 +139,7 @@ namespace UnityEngine
     public class Texture2D : Texture
     {
         Color32[] pixels;
-        public Texture2D(int width, int height) { this.width = width; this.height = height; pixels = new Color32[width * height]; }
-        public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
+        public Texture2D(int width, int height, TextureFormat format, bool mipChain) { this.width = width; this.height = height; pixels = new Color32[width * height]; }
         public Color[] GetPixels() => Array.ConvertAll(pixels, c => (Color)c);
         public void Apply() { }
 

@@ -24,9 +24,6 @@ namespace UnityEngine
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
         public int GetSiblingIndex() => parent != null ? parent.children.IndexOf(this) : 0;
         public void SetSiblingIndex(int index) { if (parent == null) return; parent.children.Remove(this); parent.children.Insert(Mathf.Clamp(index, 0, parent.children.Count), this); }
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-        public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.parent) if (t == p) return true; return false; }
 
         public Transform Find(string path)
         {

@@ -19,6 +19,8 @@ namespace Game.Tests
         {
             Environment.SetEnvironmentVariable("GAME_DATA_PATH", Folder);
             Environment.SetEnvironmentVariable("STEAM_ID", steamId);
+            // A test starts with an empty leaderboard server too.
+            Ankama.Leaderboard.LeaderboardStore.Clear();
         }
 
         public GameHost Boot(Options options = null)
