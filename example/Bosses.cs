@@ -343,7 +343,9 @@ namespace Example
             if (c.GetComponent<Mob>() is Mob mob) return mob.isActivated && !mob.dying;
             // Boss02's parts take any hit once their collider is on.
             if (c.GetComponent<Boss02Part>() != null) return true;
-            foreach (MonoBehaviour m in c.GetComponents<MonoBehaviour>())
+            // A sub-collider hands its hits on to its part.
+            var parts = c.GetComponent<BossPartHit>() is BossPartHit hit ? new MonoBehaviour[] { (MonoBehaviour)hit.Get("bossPart") } : c.GetComponents<MonoBehaviour>();
+            foreach (MonoBehaviour m in parts)
             {
                 FieldInfo f = m.GetType().GetField("vulnerable");
                 if (f != null) return (bool)f.GetValue(m) && (bool)m.Get("isActive");
@@ -397,8 +399,12 @@ namespace Example
                 }
                 float dx = Local(target.transform.position.x) - Local(at.x);
                 Keys(dx < -0.2f ? 1f : 0f, dx > 0.2f ? 1f : 0f, 1f);
+                // Boss06's last core takes only overclock hits: fire the overclock when it is ready.
+                bool overclock = ship.overClock.isReady && target.GetComponentInParent<Boss06Phase2>() != null;
+                ReInput.SetElementValue(ControllerType.Keyboard, 0, "C", overclock ? 1f : 0f);
             }
             Keys(0f, 0f, 0f);
+            ReInput.SetElementValue(ControllerType.Keyboard, 0, "C", 0f);
             Engine.Step(2);
             if (until == null) Print(Over() ? $"boss fight over: {boss.name} destroyed, the level ended" : $"boss fight: not over after {seconds:F0} s");
             return Over() || (until != null && until());

@@ -340,6 +340,7 @@ namespace Example
                 case "cheats":
                     if (!OpenOptionsPage("Cheats", "OptionMenuCheat")) return false;
                     Choose("GodMode");
+                    Choose("AlwaysOverclocked");
                     Choose("UnlockAll");
                     Progression progression = SaveManager.instance.progression;
                     Print($"god mode: {prefs().godMode}; unlocked: levels {string.Join(",", progression.levels)}, ships {progression.ships.Count(s => s)}, infinite mode {progression.infiniteModeUnlocked}");
