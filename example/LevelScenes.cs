@@ -19,7 +19,7 @@ namespace Example
         PlayerManager playerPrefab;
         PlayerCamera cameraPrefab;
         PlayerUI playerUIPrefab;
-        ParticleProjectile playerBullet, mobBullet;
+        ParticleProjectile playerBullet, playerOverClockBullet, mobBullet;
         PooledObjectData ghostData, destroyFXData, shieldItemData, weaponItemData;
 
         static GameObject Node(string name, Transform parent, bool ui = false) { GameObject go = Make(name, parent, ui); go.SetActive(true); return go; }
@@ -117,17 +117,17 @@ namespace Example
                 .Set("multiPlayerMaterial", ship.material).Set("multiPlayerMeshMaterial", ship.material).Set("shieldScale", Vector3.one);
             skin.SetActive(true);
             ship.skin = skin;
-            ship.weapon = Weapon(ship.name + "Weapon", 1, 0.15f);
-            ship.overClockWeapon = Weapon(ship.name + "OverClockWeapon", 3, 0.08f);
+            ship.weapon = Weapon(ship.name + "Weapon", 1, 0.15f, playerBullet);
+            ship.overClockWeapon = Weapon(ship.name + "OverClockWeapon", 3, 0.08f, playerOverClockBullet);
         }
 
-        GameObject Weapon(string name, int cannons, float rate)
+        GameObject Weapon(string name, int cannons, float rate, ParticleProjectile bullet)
         {
             GameObject go = Make(name, Prefabs);
             var cannonTransforms = Enumerable.Range(0, cannons).Select(i => Node("Cannon" + i, go.transform).transform).ToArray();
             for (int i = 0; i < cannons; i++) cannonTransforms[i].localPosition = new Vector3(0.3f * (i - (cannons - 1) / 2f), 0.4f, 0f);
             go.Add<PlayerParticleWeapon>().Set("cannons", cannonTransforms).Set("shootRateBase", rate).Set("bulletsPerShot", 1)
-                .Set("particleProjectile", playerBullet).Set("soundData", Sound(name + " shot"));
+                .Set("particleProjectile", bullet).Set("soundData", Sound(name + " shot"));
             go.SetActive(true);
             return go;
         }
@@ -136,6 +136,9 @@ namespace Example
         {
             SetLayers();
             playerBullet = Bullet("PlayerBullet", Mask(MobLayer), Mask(MobLayer, WallLayer), 20f);
+            // The overclock weapon's bullets hit as overclock.
+            playerOverClockBullet = Bullet("PlayerOverClockBullet", Mask(MobLayer), Mask(MobLayer, WallLayer), 20f);
+            ((ParticleProjectileData)playerOverClockBullet.Get("data")).hitType = HitType.OverClock;
             mobBullet = Bullet("MobBullet", Mask(PlayerLayer, CatcherLayer), Mask(PlayerLayer, CatcherLayer, WallLayer), 6f);
             destroyFXData = Pooled<PooledObject>("DestroyFX", 8, p => p.Set("timer", 0.5f));
             ghostData = Pooled<CollectablePlayerGhost>("PlayerGhost", 1, g =>
