@@ -63,7 +63,7 @@ namespace Example
                 var weapons = go.gameObject.Add<BossWeaponManager>().Set("lookTransforms", new[] { aimed.transform });
                 weapons.weapons = new[] { side, side, side, side, aimed, aimed };
                 part.bossWeaponManager = weapons;
-                return part.Set("detachLifePercent", 0.5f).Set("detachedSpeedMultiplier", 0.5f).Set("detachedSpeedReduction", 1f).Set("detachRotationSpeed", new Vector2(90f, 180f))
+                return part.Set("detachLifePercent", 0.5f).Set("detachedSpeedMultiplier", 1f).Set("detachedSpeedReduction", 1f).Set("detachRotationSpeed", new Vector2(90f, 180f))
                     .Set("detachDirectionRandom", 20f).Set("bounce", true).Set("bounceDirectionRandom", 10f).Set("bounceSound", Sound("boss05 bounce"));
             }
             var partPrefab = Part<Boss05Part>("Boss05Segment", Prefabs, 10);
@@ -86,14 +86,14 @@ namespace Example
                 .Set("phase0SpawnWait", 0.5f).Set("phase0SpawnShake", Shake("Boss05Spawn")).Set("phase0SpawnSound", Sound("boss05 spawn"));
             boss.pathManager = manager;
             boss.pathOffset = -0.08f;
-            boss.phase0PathSpeed = boss.phase1PathSpeed = 0.4f;
+            boss.phase0PathSpeed = boss.phase1PathSpeed = 0.15f;
             boss.phase0RandomMiddle = boss.phase2RandomMiddle = new Vector2(2f, 2f);
             boss.phase1RandomMiddle = new Vector2(2f, 4f);
             boss.phase0PartShootStart = boss.phase0TailShootStart1 = boss.phase1HeadShootStart = boss.phase1PartShootStart = boss.phase1TailShootStart = 0.3f;
             boss.phase0PartShootEnd = boss.phase0TailShootEnd1 = boss.phase1HeadShootEnd = boss.phase1PartShootEnd = boss.phase1TailShootEnd = 0.7f;
             boss.phase0TailLifePercentBeforeShoot = boss.phase1RemainingPartPercentBeforeShoot = boss.phase2HeadLifePercentBeforeShoot = 0.5f;
             boss.waitBeforePhase1 = boss.waitBeforePhase2 = 1f;
-            boss.phase2PathSpeedCurve = AnimationCurve.Constant(0f, 1f, 0.4f);
+            boss.phase2PathSpeedCurve = AnimationCurve.Constant(0f, 1f, 0.15f);
             boss.phase2LaserShootStart = boss.phase2ShootStart = 0.3f;
             boss.phase2LaserShootEnd = boss.phase2ShootEnd = 0.7f;
 

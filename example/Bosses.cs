@@ -379,7 +379,7 @@ namespace Example
                 var colliders = boss.GetComponentsInChildren<Collider2D>().Where(c => c.enabled && c.gameObject.layer == MobLayer).ToList();
                 Collider2D danger = colliders.FirstOrDefault(c => c.transform.position.y < at.y + 3.5f && Mathf.Abs(Local(c.transform.position.x) - Local(at.x)) < 2.5f
                     && PlayersSwitchManager.GetSwitchStatFromPosition(c.transform.position.x) == ship.switchStat);
-                if (danger != null)
+                if (danger != null && !SaveManager.instance.preferences.godMode)
                 {
                     Keys(Local(danger.transform.position.x) > Local(at.x) ? 1f : 0f, Local(danger.transform.position.x) > Local(at.x) ? 0f : 1f, 1f);
                     continue;
@@ -387,6 +387,10 @@ namespace Example
                 Collider2D target = colliders.Where(Vulnerable).OrderBy(c => PlayersSwitchManager.GetSwitchStatFromPosition(c.transform.position.x) == ship.switchStat ? 0 : 1)
                     .ThenBy(c => Mathf.Abs(Local(c.transform.position.x) - Local(at.x))).FirstOrDefault();
                 if (target == null) { Keys(0f, 0f, 1f); continue; }
+                // Boss05's heads take only area hits: aim at a mine above the ship that would blow up on the head.
+                if (target.GetComponent<Boss05Head>() != null)
+                    target = UnityEngine.Object.FindObjectsOfType<DestructibleAOE>().Where(m => !(bool)m.Get("dying") && m.transform.position.y > at.y + 1f)
+                        .Select(m => m.GetComponent<Collider2D>()).Where(m => Vector3.Distance(m.transform.position, target.transform.position) < 2.5f).FirstOrDefault() ?? target;
                 if (PlayersSwitchManager.GetSwitchStatFromPosition(target.transform.position.x) != ship.switchStat)
                 {
                     if (!ship.playerSwitcher.IsSwitching())
