@@ -354,7 +354,8 @@ namespace Example
         }
 
         /// <summary>The example's fight: player 1 holds fire until the boss starts; then switches to the layer of the vulnerable
-        /// part nearest in x and steers under it, stepping aside from a part coming down on the ship; until the level has ended (or until()).</summary>
+        /// part nearest in x (for Boss05's heads, a mine that would blow up on one) and steers under it, stepping aside from a part coming
+        /// down on the ship unless in god mode; until the level has ended (or until()).</summary>
         public bool FightBoss(float seconds, Func<bool> until = null)
         {
             if (!WaitForPlay()) { Print("the level did not start"); return false; }

@@ -80,7 +80,8 @@ namespace Example
                   to Q, switch to P refused), cheats (god mode, unlock all)
   --boss tester   every level ends in the test boss (all its parts vulnerable) instead of its own
   --fight S       in the level of the new run (after --fly if given), fight its boss for up to S seconds of game
-                  time: follow the vulnerable part, switch to its layer, fire; print the fight (levels 0 to 6 end
+                  time: follow the vulnerable part (a mine near Boss05's heads), switch to its layer, fire, step
+                  aside from parts coming down unless in god mode; print the fight (levels 0 to 6 end
                   in Boss00 to Boss06; --checkpoint 9 starts at the boss; past level 0, unlock with --options cheats)
   --log           also print the game's own log
   --tool NAME     from the main menu, open a developer tool's or demo screen's scene and use it
