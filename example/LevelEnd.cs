@@ -252,12 +252,13 @@ namespace Example
         }
 
         /// <summary>`--finish`: from the run's level (started at its last checkpoint), finishes each level and goes Next, through
-        /// the credits after the last one, then starts the new loop at the next difficulty; true once its first level plays.</summary>
+        /// the credits after the last one, then starts the new loop at the next difficulty; true once its first level plays.
+        /// Each level's boss fight may take up to 300 s of game time (Boss05's is the longest), or `--fight S`.</summary>
         public bool FinishRun()
         {
             while (true)
             {
-                if (!FinishLevel()) { Print("the level did not end"); return false; }
+                if (!FinishLevel(options.Fight > 0f ? options.Fight : 300f)) { Print("the level did not end"); return false; }
                 if (MainManager.instance.infiniteModeEnabled && !InCredits) { Print($"next level: {MainManager.GetCurrentSceneName()}"); continue; }
                 if (!InCredits)
                 {

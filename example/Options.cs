@@ -69,12 +69,14 @@ namespace Example
   --level N       the new run's level (0-6; story mode)
   --checkpoint N  the new run's starting checkpoint
   --ships A,B     each player's ship index (default 0)
-  --fly S         in the level of the new run, fly for S seconds of game time: fire, switch layer, print
+  --fly S         in the level of the new run, fly for S seconds of game time: every player fires, the one
+                  with the lowest score flies under each score pickup; switch layer; print each player's
                   score, lives (deaths, shield) and checkpoint
   --finish        the new run starts at the level's last checkpoint (unless --checkpoint), then finishes the
                   level (its boss, or the test boss with --boss tester), prints score, unlocks and the end
                   screen, goes Next level by level; after the last level, the credits to the final menu
-                  and its new loop at the next difficulty (in infinite mode, the credits loop on by themselves)
+                  and its new loop at the next difficulty (in infinite mode, the credits loop on by themselves);
+                  each boss fight may take up to 300 s of game time, or S with --fight S
   --options A,B   from the main menu, before any run, use the options menus: audio (volume slider,
                   German), screen (a resolution left to revert, then one confirmed), keys (player 1's shoot
                   to Q, switch to P refused), cheats (god mode, unlock all)

@@ -86,16 +86,27 @@ namespace Example
             return Enumerable.Range(0, bullets.GetParticles(particles)).Any(i => Mathf.Abs(particles[i].position.x - ship.trsf.position.x) < 0.5f && particles[i].position.y - ship.trsf.position.y is > 1f and < 2f);
         }
 
-        /// <summary>The example's flight on the level the new run started: switches as the drone's bullet comes (absorbing it
-        /// into overclock), comes back, fires until the drone is destroyed, flies up into its score, then keeps firing;
-        /// prints score, lives (deaths and shield) and checkpoint along the way.</summary>
+        /// <summary>Sets a key of a player: player 1's on the keyboard, the others' buttons on their pads.</summary>
+        void Key(int player, string key, string padButton, float value) => ReInput.SetElementValue(player == 0 ? ControllerType.Keyboard : ControllerType.Joystick,
+            player == 0 ? 0 : RewiredManager.instance.controllers[player].id, player == 0 ? key : padButton, value);
+
+        /// <summary>Each player's status line.</summary>
+        void PrintStatus()
+        {
+            for (int p = 0; p < Game.playersManager.players.Length; p++) Print(Status(p));
+        }
+
+        /// <summary>The example's flight on the level the new run started: switches if the drone's bullet comes above player 1
+        /// in the level's first seconds (absorbing it into overclock) and comes back, then all players fire, the one with the
+        /// lowest score flying under each score pickup; prints each player's score, lives (deaths and shield) and checkpoint
+        /// along the way.</summary>
         public void FlyLevel(float seconds)
         {
             if (!WaitForPlay()) { Print("the level did not start"); return; }
             float end = Time.time + seconds;
             PlayerManager ship = Ship();
-            Print(Status());
-            if (RunUntil(() => BulletAbove(ship), end - Time.time))
+            PrintStatus();
+            if (RunUntil(() => BulletAbove(ship), Mathf.Min(10f, end - Time.time)))
             {
                 Press("X");
                 RunUntil(() => !ship.playerSwitcher.IsSwitching(), 3f);
@@ -103,22 +114,27 @@ namespace Example
                 RunSeconds(1f);
                 Press("X");
             }
-            ReInput.SetElementValue(ControllerType.Keyboard, 0, "W", 1f);
-            int kills = Game.scoreManager.kills[0];
-            if (RunUntil(() => Game.scoreManager.kills[0] > kills, end - Time.time))
+            int players = Game.playersManager.players.Length;
+            void AllPlayers(string key, string padButton, float value) { for (int p = 0; p < players; p++) Key(p, key, padButton, value); }
+            AllPlayers("W", "A", 1f);
+            // The flight ends with the given time, or when the level has ended (its end screen stops time); meanwhile the player
+            // with the lowest score flies under each score pickup.
+            for (float next = Time.time + 3f; Time.time < end && !Application.HasQuit && Time.timeScale > 0f; Engine.Step(1))
             {
-                Hold("Up Arrow", 0.5f);
-                RunSeconds(0.5f);
-                Hold("Down Arrow", 0.5f);
-                Print(Status());
+                CollectableScore pickup = UnityEngine.Object.FindObjectsOfType<CollectableScore>().FirstOrDefault();
+                int lowest = Enumerable.Range(0, players).OrderBy(p => Game.scoreManager.scores[p]).First();
+                for (int p = 0; p < players; p++)
+                {
+                    float dx = pickup != null && p == lowest ? pickup.transform.position.x - Ship(p).trsf.position.x : 0f;
+                    Key(p, "Left Arrow", "D-Pad Left", dx < -0.2f ? 1f : 0f);
+                    Key(p, "Right Arrow", "D-Pad Right", dx > 0.2f ? 1f : 0f);
+                }
+                if (Time.time >= next) { next += 3f; PrintStatus(); }
             }
-            // The flight ends with the given time, or when the level has ended (its end screen stops time).
-            while (Time.time < end && !Application.HasQuit && Time.timeScale > 0f)
-            {
-                RunSeconds(Mathf.Min(3f, end - Time.time));
-                Print(Status());
-            }
-            ReInput.SetElementValue(ControllerType.Keyboard, 0, "W", 0f);
+            AllPlayers("Left Arrow", "D-Pad Left", 0f);
+            AllPlayers("Right Arrow", "D-Pad Right", 0f);
+            AllPlayers("W", "A", 0f);
+            PrintStatus();
         }
     }
 }

@@ -117,7 +117,7 @@ namespace Game.Tests
             Assert.True(host.RunUntil(() => GameHost.Game == null, 10f) && host.WaitForNextLevel());
             GameHost.Game.scoreManager.RemoveToScore(10000000, 0);
             Assert.True(host.FinishLevel());
-            Assert.Contains($"\"- {Pts(best)} -\"", host.EndScreen());
+            Assert.Contains($"\"- Current best: {Pts(best)} -\"", host.EndScreen());
             Assert.Equal(best, SaveManager.instance.savedScore.storyModeScores1P[1].score);
             Assert.Empty(Engine.Exceptions);
         }
