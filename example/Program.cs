@@ -32,7 +32,7 @@ namespace Example
             if (run && host.options.Players > 0 && host.options.Fly > 0) host.FlyLevel(host.options.Fly);
             // After a won fight the level's end plays (its cinematic, then the end-of-level UI).
             if (run && host.options.Players > 0 && host.options.Fight > 0 && host.FightBoss(host.options.Fight)
-                && host.RunUntil(() => host.Events.Any(e => e.StartsWith("menu opened: end")), 60f) && host.EndMenuOpen)
+                && host.RunUntil(() => host.Events.Any(e => e.StartsWith("menu opened: end")), 60f))
                 host.Print("end screen: " + host.EndScreen());
             bool finish = !run || !host.options.Finish || host.options.Players == 0 || host.FinishRun();
             if (run && host.options.Finish && host.options.Players > 0) Console.WriteLine(finish ? $"finished: the new loop plays {MainManager.GetCurrentSceneName()} at {MainManager.instance.difficulty}" : "the run did not finish");
