@@ -48,6 +48,7 @@ public class Boss02Laser : MonoBehaviour
 	{
 		gameObject.SetActive(true);
 		doDamages = false;
+		StopAllCoroutines();
 		StartCoroutine(EnableCoroutine(true));
 	}
 
@@ -56,6 +57,7 @@ public class Boss02Laser : MonoBehaviour
 		if (gameObject.activeSelf)
 		{
 			doDamages = false;
+			StopAllCoroutines();
 			StartCoroutine(EnableCoroutine(false));
 		}
 	}
