@@ -69,6 +69,7 @@ public class Boss05Head : Boss05Part
 			{
 				StopCoroutine(shootLaserCoroutine);
 				shootLaserCoroutine = null;
+				SoundPlayer.instance.StopSound(ref laserSoundID);
 			}
 			shootLaserCoroutine = StartCoroutine(ShootLaserCoroutine());
 		}
