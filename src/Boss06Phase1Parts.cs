@@ -110,6 +110,8 @@ public class Boss06Phase1Parts : MonoBehaviour {
             // The charge sound plays only in the dive stage. A stop during tracking leaves the ID
             // at -1.
             SoundPlayer.instance.StopSound(ref chargeSoundID);
+
+            hitBox.SetActive(false);
         }
     }
 
