@@ -48,7 +48,6 @@ public class BossManagerBase : MonoBehaviour
     public void SetPhase(int phase)
     {
         boss.startingPhase = phase;
-        previousStartingPhase = phase;
     }
 
     public void StartBoss()
