@@ -167,10 +167,10 @@ public class Commutator : LevelComponent, IDamageable
 		// progress. Example: 50 of 100 damage is a halfway blend toward the other color.
 		if(activateCommutatorCoroutine == null)
 		{
-			// The drain can go below zero, and the lerp clamps it.
+			// The drain stops at zero.
 			if(totalDamages > 0)
 			{
-				totalDamages -= data.deactivationSpeed * Time.deltaTime;
+				totalDamages = Mathf.Max(0f, totalDamages - data.deactivationSpeed * Time.deltaTime);
 
 				Color color;
 				if(currentStat)
