@@ -99,9 +99,9 @@ public class CreditsManager : MonoBehaviour
         creditsTimeScaleController.EnableControl(true);
 
         // Switches to the end loop 10 seconds before the credits track would end, counting from
-        // this point. The clip is longer than this in practice, but a clip shorter than 10 seconds
-        // would make the wait negative.
-        yield return new WaitForSeconds(creditsMusic.length - 10);
+        // when the track started. The clip is longer than this in practice, but a clip shorter than
+        // 22 seconds would make the wait negative.
+        yield return new WaitForSeconds(creditsMusic.length - 10 - musicFadeIn - 8f);
         MainManager.instance.soundManager.ChangeMusic(endLoopMusic, null, 1f, 4f);
     }
 
