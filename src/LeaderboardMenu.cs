@@ -46,6 +46,8 @@ public class LeaderboardMenu : MenuBase
 
     private Coroutine displayLeaderboardPageCoroutine;
 
+    private Coroutine leaderboardRequestCoroutine;
+
     private StringBuilder stringBuilder;
 
     private string topPlayers;
@@ -110,6 +112,12 @@ public class LeaderboardMenu : MenuBase
         if (displayLeaderboardPageCoroutine != null)
         {
             StopCoroutine(displayLeaderboardPageCoroutine);
+        }
+
+        if (leaderboardRequestCoroutine != null)
+        {
+            StopCoroutine(leaderboardRequestCoroutine);
+            leaderboardRequestCoroutine = null;
         }
 
         displayLeaderboardPageCoroutine = StartCoroutine(DisplayLeaderboardPageCoroutine(goToPlayerPage));
@@ -234,7 +242,8 @@ public class LeaderboardMenu : MenuBase
         if (goToPlayerPage)
         {
             updatingCurrentPageIndex = true;
-            yield return StartCoroutine(LeaderboardManager.instance.GetPlayerLeaderboardPageCoroutine(leaderboardPageToDisplay, PlayerAccount.GetPlayerNameWithPrefix()));
+            leaderboardRequestCoroutine = StartCoroutine(LeaderboardManager.instance.GetPlayerLeaderboardPageCoroutine(leaderboardPageToDisplay, PlayerAccount.GetPlayerNameWithPrefix()));
+            yield return leaderboardRequestCoroutine;
             leaderboardPageEntries = LeaderboardManager.instance.GetLeaderboardPageEntries();
             entriesCount = leaderboardPageEntries.Count;
         }
@@ -243,7 +252,8 @@ public class LeaderboardMenu : MenuBase
         // currentPageIndex is loaded.
         if (entriesCount == 0)
         {
-            yield return StartCoroutine(LeaderboardManager.instance.GetLeaderboardPageCoroutine(leaderboardPageToDisplay));
+            leaderboardRequestCoroutine = StartCoroutine(LeaderboardManager.instance.GetLeaderboardPageCoroutine(leaderboardPageToDisplay));
+            yield return leaderboardRequestCoroutine;
             leaderboardPageEntries = LeaderboardManager.instance.GetLeaderboardPageEntries();
             entriesCount = leaderboardPageEntries.Count;
         }
