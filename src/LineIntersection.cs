@@ -21,9 +21,9 @@ public class LineIntersection : MonoBehaviour
         intersection = new Vector2();
 
         Vector2 r = p2 - p;
-        // A segment is rejected when either part of r is below Epsilon. This includes any negative
-        // part, so a segment counts only when it runs toward larger x and larger y.
-        if (r.x < Epsilon || r.y < Epsilon)
+        // A segment is rejected when both parts of r are below Epsilon in size, so it has no
+        // length.
+        if (Mathf.Abs(r.x) < Epsilon && Mathf.Abs(r.y) < Epsilon)
         {
             return false;
         }
@@ -88,7 +88,7 @@ public class LineIntersection : MonoBehaviour
     public static bool LineSegmentsCheck(Vector2 p, Vector2 p2, Vector2 q, Vector2 q2, bool considerCollinearOverlapAsIntersect)
     {
         Vector2 r = p2 - p;
-        if (r.x < Epsilon || r.y < Epsilon)
+        if (Mathf.Abs(r.x) < Epsilon && Mathf.Abs(r.y) < Epsilon)
         {
             return false;
         }
