@@ -232,11 +232,11 @@ public class MenuBase : MonoBehaviour
     }
     protected virtual GameObject GetFirstSelectableAvailable()
     {
-        // Array order sets priority; null entries are not skipped here, unlike in
+        // Array order sets priority; null entries are skipped here, as in
         // EnableSelectables.
         for (int i = 0; i < this.selectables.Length; i++)
         {
-            if (this.selectables[i].interactable && this.selectables[i].gameObject.activeInHierarchy)
+            if (this.selectables[i] != null && this.selectables[i].interactable && this.selectables[i].gameObject.activeInHierarchy)
             {
                 return this.selectables[i].gameObject;
             }
