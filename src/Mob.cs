@@ -308,6 +308,7 @@ public class Mob : MonoBehaviour, IPoolable
 
         if (reactorEffect != null)
         {
+            reactorEffect.enabled = true;
             reactorEffect.Stop();
         }
 
