@@ -86,7 +86,7 @@ public class MobMovementLinked : MobMovementBase {
             }
         } else {
 
-            rgdBody2D.velocity = velocity - GetLevelSpeed();
+            rgdBody2D.velocity = velocity;
 
             // The flag makes sure the destroy delay starts only once.
             if (!mobLinkedIsDead) {
