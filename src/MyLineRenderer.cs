@@ -88,7 +88,7 @@ public class MyLineRenderer : MonoBehaviour
             colors[c] = data.color;
             c++;
 
-            // Two triangles per segment, (0,1,2) and (2,3,1), relative to that segment's first
+            // Two triangles per segment, (0,1,2) and (2,1,3), relative to that segment's first
             // vertex.
             int index = p * 4;
 
@@ -100,9 +100,9 @@ public class MyLineRenderer : MonoBehaviour
             i++;
             indices[i] = index + 2;
             i++;
-            indices[i] = index + 3;
-            i++;
             indices[i] = index + 1;
+            i++;
+            indices[i] = index + 3;
             i++;
 
             if (castRay)
@@ -112,7 +112,7 @@ public class MyLineRenderer : MonoBehaviour
                 if (space)
                 {
                     // The 4-slot hits buffer caps each segment at 4 colliders per cast.
-                    hitCount = Physics2D.LinecastNonAlloc(start, end, hits, data.hitLayerMask);
+                    hitCount = Physics2D.LinecastNonAlloc(trsf.TransformPoint(start), trsf.TransformPoint(end), hits, data.hitLayerMask);
                 }
                 else
                 {
