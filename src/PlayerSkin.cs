@@ -47,6 +47,8 @@ public class PlayerSkin : MonoBehaviour
 
     bool enableReactorEffect;
 
+    Color? assignedColor;
+
     #endregion
 
 
@@ -116,6 +118,7 @@ public class PlayerSkin : MonoBehaviour
 
     public void SetColor(Color color)
     {
+        assignedColor = color;
         playerPropertyBlock.SetColor(colorID, color);
         playerRenderer.SetPropertyBlock(playerPropertyBlock);
         otherPropertyBlock.SetColor(colorID, color);
@@ -124,8 +127,8 @@ public class PlayerSkin : MonoBehaviour
 
     public void SetAlpha(float alpha)
     {
-        // The alpha goes onto the sprite renderer's color, even in mesh mode.
-        Color color = playerSpriteRenderer.color;
+        // The alpha goes onto the color last set by SetColor, else the sprite renderer's color, even in mesh mode.
+        Color color = assignedColor ?? playerSpriteRenderer.color;
         color.a = alpha;
         playerPropertyBlock.SetColor(colorID, color);
         playerRenderer.SetPropertyBlock(playerPropertyBlock);
