@@ -21,8 +21,8 @@ public class RewiredInstancier : MonoBehaviour {
     void Awake() {
         if(!done) {
             done = true;
-            Instantiate(rewiredInputManager, transform);
-            Instantiate(rewiredEventSystem, transform);
+            DontDestroyOnLoad(Instantiate(rewiredInputManager));
+            DontDestroyOnLoad(Instantiate(rewiredEventSystem));
         }
 
         // Disabled right away since it only does work in Awake.
