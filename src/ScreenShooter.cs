@@ -105,16 +105,18 @@ public class ScreenShooter : MonoBehaviour
         Texture2D capture = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
         RenderTexture renderTarget = new RenderTexture(Screen.width, Screen.height, 24);
 
-        // Rendering into a render texture makes it the active target, so ReadPixels reads this
+        // The render texture is made the active target after rendering, so ReadPixels reads this
         // camera's image.
         cam.targetTexture = renderTarget;
         cam.Render();
+        RenderTexture.active = renderTarget;
         capture.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
 
         byte[] bytes = capture.EncodeToPNG();
 
         // The camera is reset to the screen before the temporary target is destroyed.
         cam.targetTexture = null;
+        RenderTexture.active = null;
         Destroy(renderTarget);
 
         File.WriteAllBytes(path, bytes);

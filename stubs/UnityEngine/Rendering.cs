@@ -184,6 +184,7 @@ namespace UnityEngine
     public class RenderTexture : Texture
     {
         static readonly List<RenderTexture> pool = new List<RenderTexture>();
+        public static RenderTexture active { get; set; }
         public RenderTextureFormat format { get; set; }
         public int depth { get; set; }
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format = RenderTextureFormat.Default) { this.width = width; this.height = height; this.depth = depth; this.format = format; }
