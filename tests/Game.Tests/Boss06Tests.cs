@@ -41,7 +41,11 @@ namespace Game.Tests
             Assert.True(host.RunUntil(() => !boss.gameObject.activeSelf, 5f));
             Assert.True(host.RunUntil(() => boss.gameObject.activeSelf, 30f));
             Assert.Equal(1, boss.startingPhase);
+            // A charge cut short by the phase's death takes its hit box with it.
+            var parts = (Boss06Phase1Parts)phases[1].Get("partsOn");
+            parts.Charge();
             Kill(1, HitType.Shot);
+            Assert.False(((GameObject)parts.Get("hitBox")).activeSelf);
 
             // Phase 2: the core refuses shots; overclock hits lower the gauge and stun it, until the boss is destroyed.
             BossPartBase core = phases[2];

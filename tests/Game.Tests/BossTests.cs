@@ -94,6 +94,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ATriggerStartingTheBossAtANewPhaseResetsTheDeathCount()
+        {
+            using var launch = new Launch();
+            GameHost host = launch.Boot(new Options { Verbose = false });
+            Assert.True(host.BootToMainMenu());
+            MainManager.instance.startingCheckPoint = 99;
+            Assert.True(host.StartLevel(1, Difficulty.Normal, 1));
+            Object.FindObjectOfType<BossTrigger>().Set("setPhase", true).Set("phase", 1);
+            GameHost.Game.dropManager.Set("deathCount", 3);
+            Assert.True(host.RunUntil(() => host.Events.Any(e => e.StartsWith("boss Boss01 started at its trigger: phase 1,")), 10f));
+            Assert.Equal(0, (int)GameHost.Game.dropManager.Get("deathCount"));
+        }
+
+        [Fact]
         public void TheTimeBonusDrainsOnceForAllPlayersAndIsGivenOnceToEachLivingPlayer()
         {
             using var launch = new Launch();

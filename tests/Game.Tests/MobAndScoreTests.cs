@@ -81,6 +81,14 @@ namespace Game.Tests
             Assert.True(bomber.trsf.position.y < -9f);
             Assert.Equal(0, Score.kills[0]);
             Assert.True(host.RunUntil(() => Find<Mob>("Beamer") != null, 3f));
+            // Its escort, left alone, keeps drifting at its last speed, which already holds the level's scroll.
+            Mob beamer = Find<Mob>("Beamer");
+            host.RunSeconds(1f);
+            var escort = Find<Mob>("Escort").GetComponent<Rigidbody2D>();
+            float drift = beamer.GetComponent<Rigidbody2D>().velocity.y;
+            beamer.mobHit.Hit(int.MaxValue, HitType.InstaKill, Owner.none);
+            host.RunSeconds(0.1f);
+            Assert.Equal(drift, escort.velocity.y, 1);
             Assert.Empty(Engine.Exceptions);
         }
 
@@ -152,6 +160,11 @@ namespace Game.Tests
             // The next checkpoint, reached alive, doubles what was scored since the last one.
             Assert.True(host.RunUntil(() => host.CheckPointIndex == Props, 20f));
             Assert.Equal(2200, Score.scores[0]);
+            // One hit drains back to nothing and not below, so the full burst below still flips the switch.
+            var doorSwitch = Find<Commutator>("DoorSwitch");
+            doorSwitch.Hit(1, HitType.Shot, Owner.player0);
+            host.RunSeconds(2f);
+            Assert.Equal(0f, (float)doorSwitch.Get("totalDamages"));
             var crate = Find<Destructible>("Crate");
             Fire(true);
             Assert.True(host.RunUntil(() => !crate.gameObject.activeSelf, 10f));
@@ -174,6 +187,11 @@ namespace Game.Tests
             int broken = StatsManager.instance.savedStats.destructilbesKills;
             Transform panel = GameObject.Find("Panel").transform;
             Assert.Equal(Vector3.zero, panel.localPosition);
+            // One hit drains back to nothing and not below, so the full burst below still flips the switch.
+            var doorSwitch = Find<Commutator>("DoorSwitch");
+            doorSwitch.Hit(1, HitType.Shot, Owner.player0);
+            host.RunSeconds(2f);
+            Assert.Equal(0f, (float)doorSwitch.Get("totalDamages"));
             var crate = Find<Destructible>("Crate");
             Fire(true);
             Assert.True(host.RunUntil(() => !crate.gameObject.activeSelf, 5f));
