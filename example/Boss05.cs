@@ -4,7 +4,7 @@ using static Example.Wiring;
 
 namespace Example
 {
-    /// <summary>Boss05 (issue 10, Level5): two snakes (a head, segments cloned from a prefab, a tail) on Bezier paths between
+    /// <summary>Boss05 (Level5): two snakes (a head, segments cloned from a prefab, a tail) on Bezier paths between
     /// ten path nodes around the screen. Phase 0 the tails take shots; phase 1 the segments, from the tail's end up, each
     /// detaching at half life and passing vulnerability on; phase 2 the heads take only AoE hits (the mines of level phase
     /// 3, which the boss forces) and their lasers hurt what they overlap.</summary>

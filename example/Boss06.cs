@@ -6,7 +6,7 @@ using static Example.Wiring;
 
 namespace Example
 {
-    /// <summary>Boss06 on Level6 (issue 10) and its end cinematic: each phase's parts mirrored on both layers ("On" at x 0,
+    /// <summary>Boss06 on Level6 and its end cinematic: each phase's parts mirrored on both layers ("On" at x 0,
     /// "Off" at the layer-2 offset), in the fewest objects the scripts need; the many sounds, shakes, curves, effects and
     /// timings nothing here looks at are plain placeholders (Placeholders).</summary>
     public partial class GameHost

@@ -8,7 +8,7 @@ using static Example.Wiring;
 
 namespace Example
 {
-    // Bosses 00 and 01 and the test boss (issue 9), and the pieces every boss builder shares (GameHost members, stable):
+    // Bosses 00 and 01 and the test boss, and the pieces every boss builder shares (GameHost members, stable):
     //   BossManagerBase AddBossManager(LevelBuild b, BossBase boss, float timeBonusBase = 1000f, float timeBonusDuration = 60f)
     //       the level's BossManagerBase (boss music, time bonus), set as the LevelManager's bossManager; prints the fight
     //       (start, phases, gauge, parts destroyed, reset, destroyed, time bonus, level end).

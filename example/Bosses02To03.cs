@@ -5,7 +5,7 @@ using static Example.Wiring;
 
 namespace Example
 {
-    /// <summary>Bosses 02 and 03 (issue 9): Level2 ends in Boss02, Level3 in Boss03, each made as the editor would in the fewest
+    /// <summary>Bosses 02 and 03: Level2 ends in Boss02, Level3 in Boss03, each made as the editor would in the fewest
     /// objects its scripts need, behind the shared boss block (Bosses.cs: AddBossManager, AddBossBlock, BossBody, BossWeapon...).</summary>
     public partial class GameHost
     {

@@ -6,7 +6,7 @@ using static Example.Wiring;
 
 namespace Example
 {
-    /// <summary>The last three bosses (issue 10): Level4 ends in Boss04 (Boss05 on Level5, Boss06 and its end cinematic on
+    /// <summary>The last three bosses: Level4 ends in Boss04 (Boss05 on Level5, Boss06 and its end cinematic on
     /// Level6 are still to be made). Each boss is made as the editor would, in the fewest objects its scripts need; the
     /// level phases its ForceNextBlock calls name are added after the level's own (LevelBuild.Phases).</summary>
     public partial class GameHost
