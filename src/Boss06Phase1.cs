@@ -284,11 +284,11 @@ public class Boss06Phase1 : BossPartBase
             }
             else
             {
-                bool fire = GameManager.instance.playersSwitchManager.GetSwitchStat();
+                bool switchStat = GameManager.instance.playersSwitchManager.GetSwitchStat();
                 // The groups get opposite flags, so one moves and fires while the other only
                 // moves.
-                StartCoroutine(laserGroupOn.PatternCoroutine2(!fire));
-                yield return StartCoroutine(laserGroupOff.PatternCoroutine2(fire));
+                StartCoroutine(laserGroupOn.PatternCoroutine2(!switchStat));
+                yield return StartCoroutine(laserGroupOff.PatternCoroutine2(switchStat));
 
                 while (laserGroupOn.CheckIfShootingOrMoving() || laserGroupOff.CheckIfShootingOrMoving())
                 {

@@ -162,10 +162,10 @@ public class Boss06Phase1LaserGroup : MonoBehaviour
         }
     }
 
-    public IEnumerator PatternCoroutine2(bool fire)
+    public IEnumerator PatternCoroutine2(bool moveOnly)
     {
-        // With fire true the cannons only move; with fire false they move and fire.
-        if (fire)
+        // With moveOnly true the cannons only move; with it false they move and fire.
+        if (moveOnly)
         {
             for (int i = 0; i < 2; i++)
             {
