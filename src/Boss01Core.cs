@@ -61,8 +61,8 @@ public class Boss01Core : MonoBehaviour, IDamageable
 		this.currentLife -= damages;
 		// Fraction of life lost. Example: startLife 200, currentLife 50 gives 0.75, so emission is
 		// 0.75 * 0.75 * 50 = 28.125 per second.
-		float num = ((float)this.startLife - (float)this.currentLife) / (float)this.startLife;
-		this.emissionModule.rateOverTime = num * num * 50f;
+		float lifeLostRatio = ((float)this.startLife - this.currentLife) / this.startLife;
+		this.emissionModule.rateOverTime = lifeLostRatio * lifeLostRatio * 50f;
 		if (this.currentLife <= 0)
 		{
 			// Trims overkill so the gauge drops only by the life actually remaining. Example: 30

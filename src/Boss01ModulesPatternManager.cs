@@ -40,18 +40,18 @@ public class Boss01ModulesPatternManager : MonoBehaviour
 	{
 		// Counts patterns that still have modules; empty patterns are skipped and no longer
 		// updated.
-		int num = 0;
+		int activePatternCount = 0;
 		for (int i = 0; i < this.patternCount; i++)
 		{
 			if (this.patterns[i].currentModulesCount > 0)
 			{
-				num++;
+				activePatternCount++;
 				this.patterns[i].DoUpdate();
 			}
 		}
 		// Once every pattern is empty the boss is told the module phase is finished; this repeats
 		// on every DoUpdate while all are empty.
-		if (num == 0)
+		if (activePatternCount == 0)
 		{
 			this.boss.FinishModulePattern();
 		}

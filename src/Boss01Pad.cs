@@ -64,8 +64,8 @@ public class Boss01Pad : MonoBehaviour, IDamageable
 		this.currentLife -= damages;
 		// Fraction of life lost. Example: startLife 100, currentLife 40 gives 0.6, so emission is
 		// 0.6 * 0.6 * 50 = 18 per second.
-		float num = ((float)this.startLife - (float)this.currentLife) / (float)this.startLife;
-		this.emissionModule.rateOverTime = num * num * 50f;
+		float lifeLostRatio = ((float)this.startLife - this.currentLife) / this.startLife;
+		this.emissionModule.rateOverTime = lifeLostRatio * lifeLostRatio * 50f;
 		if (this.currentLife <= 0)
 		{
 			// Trims overkill so the gauge drops only by the life actually remaining.

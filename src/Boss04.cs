@@ -183,9 +183,9 @@ public sealed class Boss04 : BossBase
 		oppositeRoot.localPosition = startPosition;
 		rotationTransform.rotation = new Quaternion(0f, 0f, 0f, 1f);
 
-		for (int i2 = 0; i2 < bossDestructionDatas.Length; i2++)
+		for (int destructionDataIndex = 0; destructionDataIndex < bossDestructionDatas.Length; destructionDataIndex++)
 		{
-			bossDestructionDatas[i2].Setup();
+			bossDestructionDatas[destructionDataIndex].Setup();
 		}
 
 		oppositeBossWeaponManager.Initialize();
@@ -365,20 +365,20 @@ public sealed class Boss04 : BossBase
 
 	private void SetRandomFace()
 	{
-		List<int> list = new List<int>();
+		List<int> possibleFaces = new List<int>();
 		for (int i = 0; i < facesCount; i++)
 		{
 			if (i != currentFace && faces[i].isActive)
 			{
-				list.Add(i);
+				possibleFaces.Add(i);
 			}
 		}
 
 		// With no other active face available, no turn starts and setFaceCoroutine stays null, so
 		// waiting callers continue at once.
-		if (list.Count > 0)
+		if (possibleFaces.Count > 0)
 		{
-			setFaceCoroutine = StartCoroutine(SetFaceCoroutine(list));
+			setFaceCoroutine = StartCoroutine(SetFaceCoroutine(possibleFaces));
 		}
 	}
 
@@ -843,9 +843,9 @@ public sealed class Boss04 : BossBase
 				yield return waitFixedUpdate;
 			}
 
-			Quaternion rotation2 = Quaternion.Euler(intermediate);
-			rotationTransform.localRotation = rotation2;
-			oppositeRotationTransform.localRotation = rotation2;
+			Quaternion intermediateRotation = Quaternion.Euler(intermediate);
+			rotationTransform.localRotation = intermediateRotation;
+			oppositeRotationTransform.localRotation = intermediateRotation;
 		}
 
 		if (yDiff)
@@ -861,9 +861,9 @@ public sealed class Boss04 : BossBase
 			}
 		}
 
-		Quaternion rotation3 = Quaternion.Euler(end);
-		rotationTransform.localRotation = rotation3;
-		oppositeRotationTransform.localRotation = rotation3;
+		Quaternion endRotation = Quaternion.Euler(end);
+		rotationTransform.localRotation = endRotation;
+		oppositeRotationTransform.localRotation = endRotation;
 
 		currentFace = newFace;
 		vulnerable = currentlyVulnerable;

@@ -13,11 +13,11 @@ public class Boss05Part : BossPartBase
 		{
 			this.detachFXPool = GameManager.instance.poolManager.GetPool(this.detachFX, Owner.none);
 		}
-		int num = base.Initialize(parentPoss);
+		int initialLife = base.Initialize(parentPoss);
 		// Detach threshold is a fraction of the starting life returned by the base: 200 life with
 		// detachLifePercent 0.4 gives 80.
-		this.detachLifePoint = (int)((float)num * this.detachLifePercent);
-		return num;
+		this.detachLifePoint = (int)(initialLife * this.detachLifePercent);
+		return initialLife;
 	}
 
 	public override void Enable(bool spawn)
@@ -98,13 +98,13 @@ public class Boss05Part : BossPartBase
 		// minus current, a per-step backward offset, so the minus turns it forward, and dividing
 		// by the fixed step gives units per second.
 		this.moveVector = this.GetDetachDirection(this.trsf.up) * -(this.pathVector.magnitude / Time.fixedDeltaTime);
-		float num = 1f;
+		float spinDirection = 1f;
 		// Random spin direction, with its speed taken from the detachRotationSpeed range.
 		if (UnityEngine.Random.value > 0.5f)
 		{
-			num = -1f;
+			spinDirection = -1f;
 		}
-		this.rotationVector = new Vector3(0f, 0f, num * UnityEngine.Random.Range(this.detachRotationSpeed.x, this.detachRotationSpeed.y));
+		this.rotationVector = new Vector3(0f, 0f, spinDirection * UnityEngine.Random.Range(this.detachRotationSpeed.x, this.detachRotationSpeed.y));
 	}
 
 	protected override void OnDeath()
@@ -138,50 +138,50 @@ public class Boss05Part : BossPartBase
 	/// </summary>
 	public void MoveDetached()
 	{
-		Vector3 vector = this.trsf.localPosition;
+		Vector3 localPosition = this.trsf.localPosition;
 		if (!this.switchStat)
 		{
-			vector -= this.boss.switchoffset;
+			localPosition -= this.boss.switchoffset;
 		}
 		// Bounce mode keeps the part inside a 12 by 16 box, and only one wall is handled per step.
 		// Otherwise it wraps at ±8 / ±10 to the opposite edge and changes switch state.
 		if (this.bounce)
 		{
-			if (vector.x > 6f)
+			if (localPosition.x > 6f)
 			{
-				vector.x = 6f;
+				localPosition.x = 6f;
 				this.Bounce(new Vector3(-1f, 0f, 0f));
 			}
-			else if (vector.x < -6f)
+			else if (localPosition.x < -6f)
 			{
-				vector.x = -6f;
+				localPosition.x = -6f;
 				this.Bounce(new Vector3(1f, 0f, 0f));
 			}
-			else if (vector.y > 8f)
+			else if (localPosition.y > 8f)
 			{
-				vector.y = 8f;
+				localPosition.y = 8f;
 				this.Bounce(new Vector3(0f, -1f, 0f));
 			}
-			else if (vector.y < -8f)
+			else if (localPosition.y < -8f)
 			{
-				vector.y = -8f;
+				localPosition.y = -8f;
 				this.Bounce(new Vector3(0f, 1f, 0f));
 			}
 		}
 		else
 		{
-			bool flag = false;
-			if (vector.x > 8f || vector.x < -8f)
+			bool wrapped = false;
+			if (localPosition.x > 8f || localPosition.x < -8f)
 			{
-				vector.x = -vector.x;
-				flag = true;
+				localPosition.x = -localPosition.x;
+				wrapped = true;
 			}
-			if (vector.y > 10f || vector.y < -10f)
+			if (localPosition.y > 10f || localPosition.y < -10f)
 			{
-				vector.y = -vector.y;
-				flag = true;
+				localPosition.y = -localPosition.y;
+				wrapped = true;
 			}
-			if (flag)
+			if (wrapped)
 			{
 				// Wrapping at the edge also moves the part to the other switch side.
 				this.switchStat = !this.switchStat;
@@ -190,12 +190,12 @@ public class Boss05Part : BossPartBase
 		if (!this.switchStat)
 		{
 			// The offset is put back, using the state that may just have flipped.
-			vector += this.boss.switchoffset;
+			localPosition += this.boss.switchoffset;
 		}
 		// Lerps toward moveVector times detachedSpeedMultiplier, so a multiplier under 1 slows the
 		// part over time at the detachedSpeedReduction rate.
 		this.moveVector = Vector3.Lerp(this.moveVector, this.moveVector * this.detachedSpeedMultiplier, Time.fixedDeltaTime * this.detachedSpeedReduction);
-		this.trsf.localPosition = vector + this.moveVector * Time.fixedDeltaTime;
+		this.trsf.localPosition = localPosition + this.moveVector * Time.fixedDeltaTime;
 		this.trsf.Rotate(this.rotationVector * Time.fixedDeltaTime);
 	}
 
@@ -218,30 +218,30 @@ public class Boss05Part : BossPartBase
 
 	private Vector3 GetDetachDirection(Vector3 direction)
 	{
-		Vector3 vector = direction;
+		Vector3 detachDirection = direction;
 		if (this.forceDetachDirectionHorizontal)
 		{
 			// The vertical part is pinned slightly downward, then turned by up to
 			// detachDirectionRandom degrees.
-			vector.y = -0.2f;
-			float num = UnityEngine.Random.Range(0f, this.detachDirectionRandom);
+			detachDirection.y = -0.2f;
+			float turnAngle = UnityEngine.Random.Range(0f, this.detachDirectionRandom);
 			// The turn goes clockwise for a part facing right and counterclockwise for one facing
 			// left.
-			if (vector.x >= 0f)
+			if (detachDirection.x >= 0f)
 			{
-				vector = Quaternion.Euler(new Vector3(0f, 0f, -num)) * vector;
+				detachDirection = Quaternion.Euler(new Vector3(0f, 0f, -turnAngle)) * detachDirection;
 			}
 			else
 			{
-				vector = Quaternion.Euler(new Vector3(0f, 0f, num)) * vector;
+				detachDirection = Quaternion.Euler(new Vector3(0f, 0f, turnAngle)) * detachDirection;
 			}
 		}
 		else
 		{
-			float num2 = UnityEngine.Random.Range(-this.detachDirectionRandom, this.detachDirectionRandom);
-			vector = Quaternion.Euler(new Vector3(0f, 0f, num2)) * vector;
+			float randomAngle = UnityEngine.Random.Range(-this.detachDirectionRandom, this.detachDirectionRandom);
+			detachDirection = Quaternion.Euler(new Vector3(0f, 0f, randomAngle)) * detachDirection;
 		}
-		return vector.normalized;
+		return detachDirection.normalized;
 	}
 
 	[SerializeField]

@@ -29,12 +29,12 @@ public class Boss05PathManager : MonoBehaviour
 	/// </summary>
 	public static Boss05PathManager.Path CreatePath0(Boss05PathNode startingNode, Vector2 randomMiddle)
 	{
-		Boss05PathNode boss05PathNode = startingNode.farSide[1];
+		Boss05PathNode endNode = startingNode.farSide[1];
 		Vector3 middle = new Vector3(0f, 0f, 0f);
 		if (startingNode.pathNodeSide == Boss05PathNode.PathNodeSide.bottom || startingNode.pathNodeSide == Boss05PathNode.PathNodeSide.top)
 		{
 			middle.x = startingNode.trsf.localPosition.x;
-			middle.y = boss05PathNode.trsf.localPosition.y + UnityEngine.Random.Range(-randomMiddle.y, randomMiddle.y);
+			middle.y = endNode.trsf.localPosition.y + UnityEngine.Random.Range(-randomMiddle.y, randomMiddle.y);
 			if (middle.x < 0f)
 			{
 				middle.x = middle.x - UnityEngine.Random.Range(0f, randomMiddle.x);
@@ -46,7 +46,7 @@ public class Boss05PathManager : MonoBehaviour
 		}
 		else
 		{
-			middle.x = boss05PathNode.trsf.localPosition.x + UnityEngine.Random.Range(-randomMiddle.x, randomMiddle.x);
+			middle.x = endNode.trsf.localPosition.x + UnityEngine.Random.Range(-randomMiddle.x, randomMiddle.x);
 			middle.y = startingNode.trsf.localPosition.y;
 			if (middle.y < 0f)
 			{
@@ -61,10 +61,10 @@ public class Boss05PathManager : MonoBehaviour
 		{
 			start = startingNode.trsf.localPosition,
 			middle = middle,
-			end = boss05PathNode.trsf.position,
+			end = endNode.trsf.position,
 			random = RandomUtilities.RandomBool(),
 			startingNode = startingNode,
-			endingNode = boss05PathNode
+			endingNode = endNode
 		};
 	}
 
@@ -72,7 +72,7 @@ public class Boss05PathManager : MonoBehaviour
 	{
 		// One of the first two opposite nodes, picked at random; the array needs at least two
 		// entries.
-		Boss05PathNode boss05PathNode = startingNode.opposite[UnityEngine.Random.Range(0, 2)];
+		Boss05PathNode endNode = startingNode.opposite[UnityEngine.Random.Range(0, 2)];
 		Vector3 middle = new Vector3(0f, 0f, 0f);
 		middle.y = startingNode.trsf.localPosition.y;
 		if (middle.y < 0f)
@@ -89,10 +89,10 @@ public class Boss05PathManager : MonoBehaviour
 		{
 			start = startingNode.trsf.localPosition,
 			middle = middle,
-			end = boss05PathNode.trsf.position,
+			end = endNode.trsf.position,
 			random = RandomUtilities.RandomBool(),
 			startingNode = startingNode,
-			endingNode = boss05PathNode
+			endingNode = endNode
 		};
 	}
 
@@ -140,9 +140,9 @@ public class Boss05PathManager : MonoBehaviour
 	/// </summary>
 	public static Vector3 EvaluatePath(Boss05PathManager.Path path, float t)
 	{
-		Vector3 a = Vector3.Lerp(path.start, path.middle, t);
-		Vector3 b = Vector3.Lerp(path.middle, path.end, t);
-		return Vector3.Lerp(a, b, t);
+		Vector3 startMiddlePoint = Vector3.Lerp(path.start, path.middle, t);
+		Vector3 middleEndPoint = Vector3.Lerp(path.middle, path.end, t);
+		return Vector3.Lerp(startMiddlePoint, middleEndPoint, t);
 	}
 
 	/// <summary>
@@ -167,13 +167,13 @@ public class Boss05PathManager : MonoBehaviour
 	/// </summary>
 	private void ShuffleArray<T>(T[] array)
 	{
-		int i = array.Length;
-		for (int j = 0; j < i; j++)
+		int arrayLength = array.Length;
+		for (int j = 0; j < arrayLength; j++)
 		{
-			int num = j + UnityEngine.Random.Range(0, i - j);
-			T t = array[num];
-			array[num] = array[j];
-			array[j] = t;
+			int randomIndex = j + UnityEngine.Random.Range(0, arrayLength - j);
+			T randomElement = array[randomIndex];
+			array[randomIndex] = array[j];
+			array[j] = randomElement;
 		}
 	}
 

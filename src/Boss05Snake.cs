@@ -17,13 +17,13 @@ public class Boss05Snake : MonoBehaviour
 		this.parts = new Boss05Part[this.totalPartsCount];
 		this.parts[0] = this.head;
 		this.parts[this.totalPartsCount - 1] = this.tail;
-		int num = 0;
+		int partsLife = 0;
 		for (int i = 0; i < this.partsCount; i++)
 		{
 			// Parts are created in the order of the array: index 0 is the head, and the last index
 			// is the tail.
 			this.parts[i + 1] = UnityEngine.Object.Instantiate<Boss05Part>(this.partPrefab, base.transform);
-			num += this.parts[i + 1].Initialize(this.boss);
+			partsLife += this.parts[i + 1].Initialize(this.boss);
 			// Sorting order rises toward the tail, and the head draws on top of all.
 			this.parts[i + 1].SetSpriteRenderersSortingOrder(this.sortingOrderBase + (this.partsCount - i));
 			this.parts[i + 1].snake = this;
@@ -34,18 +34,18 @@ public class Boss05Snake : MonoBehaviour
 				this.parts[i + 1].nextPart = this.parts[i];
 			}
 		}
-		int num2 = this.tail.Initialize(_boss);
+		int tailLife = this.tail.Initialize(_boss);
 		this.tail.SetSpriteRenderersSortingOrder(this.sortingOrderBase + this.partsCount + 1);
 		this.tail.snake = this;
-		int num3 = this.head.Initialize(_boss);
+		int headLife = this.head.Initialize(_boss);
 		this.head.SetSpriteRenderersSortingOrder(this.sortingOrderBase + this.partsCount + 2);
 		this.head.snake = this;
 		// Segment life is summed, while head and tail each keep their own life.
-		_boss.AddToPhasesLife(num2, num, num3);
-		this.phase0TailLifeThresholdBeforeShoot = (int)((float)num2 * this.boss.phase0TailLifePercentBeforeShoot);
+		_boss.AddToPhasesLife(tailLife, partsLife, headLife);
+		this.phase0TailLifeThresholdBeforeShoot = (int)(tailLife * this.boss.phase0TailLifePercentBeforeShoot);
 		// Percent thresholds are truncated to whole numbers: 12 parts at 0.5 gives 6.
-		this.phase1RemainingPartCountBeforeShoot = (int)((float)this.totalPartsCount * this.boss.phase1RemainingPartPercentBeforeShoot);
-		this.phase2HeadLifeThresholdBeforeShoot = (int)((float)num3 * this.boss.phase2HeadLifePercentBeforeShoot);
+		this.phase1RemainingPartCountBeforeShoot = (int)(this.totalPartsCount * this.boss.phase1RemainingPartPercentBeforeShoot);
+		this.phase2HeadLifeThresholdBeforeShoot = (int)(headLife * this.boss.phase2HeadLifePercentBeforeShoot);
 	}
 
 	public void ResetSnake()
@@ -104,7 +104,7 @@ public class Boss05Snake : MonoBehaviour
 		this.parts[0].switchStat = switchStat;
 		for (int i = 1; i < this.currentPartCount; i++)
 		{
-			this.GetPathFromPrevious(i, (float)i * this.boss.pathOffset);
+			this.GetPathFromPrevious(i, i * this.boss.pathOffset);
 			this.parts[i].Enable(true);
 			this.parts[i].switchStat = switchStat;
 		}
@@ -131,7 +131,7 @@ public class Boss05Snake : MonoBehaviour
 		this.parts[0].switchStat = switchStat;
 		for (int i = 1; i < this.currentPartCount; i++)
 		{
-			this.GetPathFromPrevious(i, (float)i * this.boss.pathOffset);
+			this.GetPathFromPrevious(i, i * this.boss.pathOffset);
 			this.parts[i].Enable(true);
 			this.parts[i].switchStat = switchStat;
 		}
@@ -167,7 +167,7 @@ public class Boss05Snake : MonoBehaviour
 		// Stays true only if no attached part is still on a path, since the else branch clears it.
 		// So the phase ends once every part has run off its path.
 		this.phase0Done = true;
-		float d = Time.fixedDeltaTime * this.boss.phase0PathSpeed;
+		float progressionStep = Time.fixedDeltaTime * this.boss.phase0PathSpeed;
 		for (int i = 0; i < this.totalPartsCount; i++)
 		{
 			Boss05Part boss05Part = this.parts[i];
@@ -221,7 +221,7 @@ public class Boss05Snake : MonoBehaviour
 				}
 				else
 				{
-					boss05Part.currentPathProgression += d;
+					boss05Part.currentPathProgression += progressionStep;
 					if (boss05Part.currentPathProgression > 1f)
 					{
 						// A part starting a new path copies the previous part's path. Once the
@@ -252,18 +252,18 @@ public class Boss05Snake : MonoBehaviour
 					else
 					{
 						this.phase0Done = false;
-						Vector3 vector = Boss05PathManager.EvaluatePath(boss05Part.currentPath, boss05Part.currentPathProgression);
+						Vector3 pathPosition = Boss05PathManager.EvaluatePath(boss05Part.currentPath, boss05Part.currentPathProgression);
 						if (!boss05Part.switchStat)
 						{
-							vector += this.boss.switchoffset;
+							pathPosition += this.boss.switchoffset;
 						}
-						trsf.localPosition = vector;
+						trsf.localPosition = pathPosition;
 						// The facing points backward (previous minus current). Detach relies on
 						// this sign.
-						Vector3 vector2 = boss05Part.previousPosition - vector;
-						trsf.up = vector2;
-						boss05Part.previousPosition = vector;
-						boss05Part.pathVector = vector2;
+						Vector3 pathVector = boss05Part.previousPosition - pathPosition;
+						trsf.up = pathVector;
+						boss05Part.previousPosition = pathPosition;
+						boss05Part.pathVector = pathVector;
 					}
 				}
 			}
@@ -280,7 +280,7 @@ public class Boss05Snake : MonoBehaviour
 		{
 			return;
 		}
-		float d = Time.fixedDeltaTime * this.boss.phase1PathSpeed;
+		float progressionStep = Time.fixedDeltaTime * this.boss.phase1PathSpeed;
 		for (int i = 0; i < this.totalPartsCount; i++)
 		{
 			Boss05Part boss05Part = this.parts[i];
@@ -294,7 +294,7 @@ public class Boss05Snake : MonoBehaviour
 				}
 				else
 				{
-					boss05Part.currentPathProgression += d;
+					boss05Part.currentPathProgression += progressionStep;
 					if (boss05Part.currentPathProgression > 1f)
 					{
 						if (i > 0)
@@ -312,16 +312,16 @@ public class Boss05Snake : MonoBehaviour
 					}
 					else
 					{
-						Vector3 vector = Boss05PathManager.EvaluatePath(boss05Part.currentPath, boss05Part.currentPathProgression);
+						Vector3 pathPosition = Boss05PathManager.EvaluatePath(boss05Part.currentPath, boss05Part.currentPathProgression);
 						if (!boss05Part.switchStat)
 						{
-							vector += this.boss.switchoffset;
+							pathPosition += this.boss.switchoffset;
 						}
-						trsf.localPosition = vector;
-						Vector3 pathVector = boss05Part.previousPosition - vector;
+						trsf.localPosition = pathPosition;
+						Vector3 pathVector = boss05Part.previousPosition - pathPosition;
 						trsf.up = pathVector;
 						boss05Part.pathVector = pathVector;
-						boss05Part.previousPosition = vector;
+						boss05Part.previousPosition = pathPosition;
 					}
 					if (i == 0)
 					{
@@ -381,16 +381,16 @@ public class Boss05Snake : MonoBehaviour
 				this.ResetPath2(pathNode);
 				return;
 			}
-			Vector3 vector = Boss05PathManager.EvaluatePath(this.head.currentPath, this.head.currentPathProgression);
+			Vector3 pathPosition = Boss05PathManager.EvaluatePath(this.head.currentPath, this.head.currentPathProgression);
 			if (!this.head.switchStat)
 			{
-				vector += this.boss.switchoffset;
+				pathPosition += this.boss.switchoffset;
 			}
-			trsf.localPosition = vector;
-			Vector3 pathVector = this.head.previousPosition - vector;
+			trsf.localPosition = pathPosition;
+			Vector3 pathVector = this.head.previousPosition - pathPosition;
 			trsf.up = pathVector;
 			this.head.pathVector = pathVector;
-			this.head.previousPosition = vector;
+			this.head.previousPosition = pathPosition;
 			if (this.head.currentPathProgression > this.boss.phase2LaserShootStart && this.head.currentPathProgression < this.boss.phase2LaserShootEnd)
 			{
 				this.head.ShootLaser();
@@ -452,8 +452,8 @@ public class Boss05Snake : MonoBehaviour
 	private void PlayNewPathSound()
 	{
 		// newPathSounds must not be empty.
-		int num = UnityEngine.Random.Range(0, this.newPathSounds.Length);
-		SoundPlayer.instance.PlaySound(this.newPathSounds[num]);
+		int randomIndex = UnityEngine.Random.Range(0, this.newPathSounds.Length);
+		SoundPlayer.instance.PlaySound(this.newPathSounds[randomIndex]);
 	}
 
 	[SerializeField]

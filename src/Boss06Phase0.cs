@@ -40,16 +40,16 @@ public class Boss06Phase0 : BossPartBase
     {
         // Merges both part sets into the base arrays, On entries first, so base damage, flash and
         // collider code treats them as one body.
-        int num = partsOn.spriteRenderers.Length + partsOff.spriteRenderers.Length;
-        spriteRenderers = new SpriteRenderer[num];
+        int spriteRenderersCount = partsOn.spriteRenderers.Length + partsOff.spriteRenderers.Length;
+        spriteRenderers = new SpriteRenderer[spriteRenderersCount];
         partsOn.spriteRenderers.CopyTo(spriteRenderers, 0);
         partsOff.spriteRenderers.CopyTo(spriteRenderers, partsOn.spriteRenderers.Length);
-        int num2 = partsOn.damagedFXs.Length + partsOff.damagedFXs.Length;
-        damagedFxs = new ParticleSystem[num2];
+        int damagedFxsCount = partsOn.damagedFXs.Length + partsOff.damagedFXs.Length;
+        damagedFxs = new ParticleSystem[damagedFxsCount];
         partsOn.damagedFXs.CopyTo(damagedFxs, 0);
         partsOff.damagedFXs.CopyTo(damagedFxs, partsOn.damagedFXs.Length);
-        int num3 = partsOn.colliders.Length + partsOff.colliders.Length;
-        colliders2D = new Collider2D[num3];
+        int collidersCount = partsOn.colliders.Length + partsOff.colliders.Length;
+        colliders2D = new Collider2D[collidersCount];
         partsOn.colliders.CopyTo(colliders2D, 0);
         partsOff.colliders.CopyTo(colliders2D, partsOn.colliders.Length);
         boss06Phase0Animation.Initialize();
@@ -90,22 +90,22 @@ public class Boss06Phase0 : BossPartBase
     public void EnableSideKicks()
     {
         // Staggers the escorts so they reach their big laser at different times. With 12 mobs and
-        // 3 side kicks, num is 4 and the starting counts are 4, 8, 12, shuffled among them.
+        // 3 side kicks, mobsPerSideKick is 4 and the starting counts are 4, 8, 12, shuffled among them.
         // Integer division drops any remainder.
-        int num = mobSpawnBeforeSideKicksBigLaser / sideKicksCount;
-        List<int> list = new List<int>();
+        int mobsPerSideKick = mobSpawnBeforeSideKicksBigLaser / sideKicksCount;
+        List<int> startingMobCounts = new List<int>();
         for (int i = 0; i < sideKicksCount; i++)
         {
-            list.Add(i * num + num);
+            startingMobCounts.Add(i * mobsPerSideKick + mobsPerSideKick);
         }
         for (int j = 0; j < sideKicksCount; j++)
         {
             // Draw without replacement, so each starting count is used exactly once.
-            int index = Random.Range(0, list.Count);
-            sideKicks[j].SetMobsSpawned(list[index]);
+            int index = Random.Range(0, startingMobCounts.Count);
+            sideKicks[j].SetMobsSpawned(startingMobCounts[index]);
             sideKicks[j].ResetBossPart();
             sideKicks[j].Enable(spawn: true);
-            list.RemoveAt(index);
+            startingMobCounts.RemoveAt(index);
         }
     }
 

@@ -75,9 +75,9 @@ public class Boss06Phase0SideKick : BossPartBase
         if (mobsSpawned < mobSpawnBeforeBigLaser)
         {
             // Spawn point jitters by up to mobSpawnRandomPosition either side of its start x.
-            float num = Random.Range(0f - mobSpawnRandomPosition, mobSpawnRandomPosition);
+            float offsetX = Random.Range(0f - mobSpawnRandomPosition, mobSpawnRandomPosition);
             Vector3 localPosition = spawnTransformStartPosition;
-            localPosition.x += num;
+            localPosition.x += offsetX;
             spawnTransform.localPosition = localPosition;
             bossWeaponManager.Blast(0);
             mobsSpawned++;
@@ -107,9 +107,9 @@ public class Boss06Phase0SideKick : BossPartBase
         yield return StartCoroutine(MoveCoroutine(spawnDuration, closedPosition, openedPosition));
         eyeSprite.gameObject.SetActive(value: true);
         // The eye fades in over about half a second, advanced by frame time, not fixed time.
-        for (float i = 0f; i < 1f; i += Time.deltaTime * 2f)
+        for (float alpha = 0f; alpha < 1f; alpha += Time.deltaTime * 2f)
         {
-            eyeColor.a = i;
+            eyeColor.a = alpha;
             eyeSprite.color = eyeColor;
             yield return null;
         }

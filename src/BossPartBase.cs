@@ -189,10 +189,10 @@ public class BossPartBase : MonoBehaviour, IDamageable
 		else
 		{
 			// Example: life 30 of 120 gives 0.75, so smoke runs at 75% of the authored rate.
-			float num = 1f - GetCurrentLifeRatio();
+			float damageRatio = 1f - GetCurrentLifeRatio();
 			for (int i = 0; i < damagedFxsLength; i++)
 			{
-				damagedFxsEmissionModules[i].rateOverTime = damagedFxsEmissionRates[i] * num;
+				damagedFxsEmissionModules[i].rateOverTime = damagedFxsEmissionRates[i] * damageRatio;
 			}
 			// Restarting the flash keeps rapid hits from leaving an older coroutine to reset the
 			// red channel late.
@@ -252,7 +252,7 @@ public class BossPartBase : MonoBehaviour, IDamageable
 	public float GetCurrentLifeRatio()
 	{
 		// Divides by startLife, which is zero before Initialize.
-		return (float)currentLife / (float)startLife;
+		return (float)currentLife / startLife;
 	}
 	protected virtual IEnumerator SpawnCoroutine()
 	{
