@@ -91,8 +91,8 @@ public class CreditsCinematic : MonoBehaviour
         for (int i = 0; i < playersCount; i++)
         {
             int skinIndex = PlayersDatas.playerDatas[i].currentWeaponIndex;
-            GameObject obj = Instantiate(weaponDatas[skinIndex].skin, tr);
-            playerSkins[i] = obj.GetComponent<PlayerSkin>();
+            GameObject skinObject = Instantiate(weaponDatas[skinIndex].skin, tr);
+            playerSkins[i] = skinObject.GetComponent<PlayerSkin>();
             playerSkins[i].InitializeForCinematic(i);
         }
 
@@ -361,11 +361,11 @@ public class CreditsCinematic : MonoBehaviour
         float t = 0f;
         while (t <= 1f)
         {
-            float t1 = bossDisappearAlphaCurve.Evaluate(t);
-            bossSpriteRenderer.color = Color.Lerp(bossStartColor, bossEndColor, t1);
+            float bossFade = bossDisappearAlphaCurve.Evaluate(t);
+            bossSpriteRenderer.color = Color.Lerp(bossStartColor, bossEndColor, bossFade);
 
-            float t2 = playersRespawnAlphaCurve.Evaluate(t);
-            SetPlayersAlpha(t2);
+            float playersAlpha = playersRespawnAlphaCurve.Evaluate(t);
+            SetPlayersAlpha(playersAlpha);
 
             yield return null;
 
@@ -382,10 +382,10 @@ public class CreditsCinematic : MonoBehaviour
         float t = 0f;
         while (t <= 1f)
         {
-            float t1 = goToPositionCurve.Evaluate(t);
+            float positionProgress = goToPositionCurve.Evaluate(t);
             for (int i = 0; i < playersCount; i++)
             {
-                Vector3 newPos = Vector3.LerpUnclamped(bossPosition, playersTragetPositions[i], t1);
+                Vector3 newPos = Vector3.LerpUnclamped(bossPosition, playersTragetPositions[i], positionProgress);
                 playersTransforms[i].localPosition = newPos;
             }
 
@@ -431,9 +431,9 @@ public class CreditsCinematic : MonoBehaviour
         float t = 0f;
         while (t <= 1f)
         {
-            float t1 = goAwayCurve.Evaluate(t);
+            float goAwayProgress = goAwayCurve.Evaluate(t);
             // Climbs 16 units, one screen-block height, so the ship leaves the view.
-            float height = t1 * 16f;
+            float height = goAwayProgress * 16f;
             Vector3 newPos = playersTragetPositions[index];
             newPos.y += height;
             playersTransforms[index].localPosition = newPos;

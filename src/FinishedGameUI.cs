@@ -19,9 +19,9 @@ public class FinishedGameUI : MenuBase
 
 	private void Awake()
 	{
-		((Component)menuTransform).gameObject.SetActive(false);
-		((Component)thankYouText).gameObject.SetActive(false);
-		((Component)this).gameObject.SetActive(false);
+		menuTransform.gameObject.SetActive(false);
+		thankYouText.gameObject.SetActive(false);
+		gameObject.SetActive(false);
 		// The object is deactivated before Initialize runs; opening it later is what shows it.
 		Initialize();
 	}
@@ -41,7 +41,7 @@ public class FinishedGameUI : MenuBase
 		string text = LocalizationManager.instance.GetLocalizedText("new loop", LocalizedTextType.UI);
 		text += " >> ";
 		text += DifficultyUtilities.GetCurrentDifficultyName();
-		((TMP_Text)newLoopText).text = text;
+		newLoopText.text = text;
 	}
 
 	protected override IEnumerator OpenCoroutine(bool animate)
@@ -50,18 +50,18 @@ public class FinishedGameUI : MenuBase
 		SetupNewLoopText();
 		// The thank-you text fades in fully before the menu starts its own animation; the player
 		// gets menu control only after both finish.
-		yield return ((MonoBehaviour)this).StartCoroutine(ShowThankYouCoroutine());
-		yield return ((MonoBehaviour)this).StartCoroutine(ShowMenuCoroutine());
+		yield return StartCoroutine(ShowThankYouCoroutine());
+		yield return StartCoroutine(ShowMenuCoroutine());
 		MainManager.instance.EnterMenu(enter: true);
 		OnOpen();
 	}
 
 	private IEnumerator ShowThankYouCoroutine()
 	{
-		Color newColor = ((Graphic)thankYouText).color;
+		Color newColor = thankYouText.color;
 		newColor.a = 0f;
-		((Graphic)thankYouText).color = newColor;
-		((Component)thankYouText).gameObject.SetActive(true);
+		thankYouText.color = newColor;
+		thankYouText.gameObject.SetActive(true);
 		// Step by unscaled time, so the fade still runs while gameplay time is paused; it lasts
 		// about one second.
 		for (float i = 0f; i <= 1f; i += Time.unscaledDeltaTime)
@@ -69,12 +69,12 @@ public class FinishedGameUI : MenuBase
 			// Smoothstep of i (3i² − 2i³), scaled so the text peaks at 0.6 alpha; at i = 0.5 alpha
 			// is 0.3.
 			newColor.a = i * i * (3f - 2f * i) * 0.6f;
-			((Graphic)thankYouText).color = newColor;
+			thankYouText.color = newColor;
 			yield return null;
 		}
 		// The loop can stop just short of 1, so the final alpha is set exactly.
 		newColor.a = 0.6f;
-		((Graphic)thankYouText).color = newColor;
+		thankYouText.color = newColor;
 	}
 
 	private IEnumerator ShowMenuCoroutine()
@@ -83,7 +83,7 @@ public class FinishedGameUI : MenuBase
 		Vector3 endScale = new Vector3(1f, 1f, 1f);
 		menuTransform.localScale = startScale;
 		menuCanvasGroup.alpha = 0f;
-		((Component)menuTransform).gameObject.SetActive(true);
+		menuTransform.gameObject.SetActive(true);
 		// Eight times faster than the thank-you fade, about 0.125 s; the menu grows horizontally
 		// from zero width.
 		for (float i = 0f; i <= 1f; i += Time.unscaledDeltaTime * 8f)

@@ -22,33 +22,33 @@ public class InGameTitle : MonoBehaviour
 		// Parts are joined with " / " only between enabled items, so no separator ever leads or
 		// trails.
 		string text = "";
-		string text2 = " / ";
-		bool flag = false;
+		string separator = " / ";
+		bool hasPreviousPart = false;
 		if (displayLevelName)
 		{
 			int currentLevelIndex = MainManager.GetCurrentLevelIndex();
 			text += MainManager.instance.levelsData.levelsNames[currentLevelIndex];
-			flag = true;
+			hasPreviousPart = true;
 		}
 		if (displayDifficulty)
 		{
-			if (flag)
+			if (hasPreviousPart)
 			{
-				text += text2;
+				text += separator;
 			}
 			text += DifficultyUtilities.GetCurrentDifficultyName();
-			flag = true;
+			hasPreviousPart = true;
 		}
 		if (displayPlayersCount)
 		{
-			if (flag)
+			if (hasPreviousPart)
 			{
-				text += text2;
+				text += separator;
 			}
 			// playersCount must be 1 to 4; the string is a localization key, and any other count
 			// falls outside the array.
 			text += LocalizationManager.instance.GetLocalizedText(playersCountStrings[MainManager.instance.playersCount - 1], LocalizedTextType.UI);
 		}
-		((TMP_Text)infos).text = text;
+		infos.text = text;
 	}
 }

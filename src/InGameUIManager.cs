@@ -51,7 +51,7 @@ public class InGameUIManager : MenuControllerBase
 	/// </summary>
 	private void Awake()
 	{
-		((Behaviour)this).enabled = false;
+		enabled = false;
 	}
 
 	public override void Initialize()
@@ -61,13 +61,13 @@ public class InGameUIManager : MenuControllerBase
 		// Initialize is called.
 		instance = this;
 		currentIndex = 0;
-		((Component)timeCounterUI).gameObject.SetActive(SaveManager.instance.preferences.showTimeCounter);
+		timeCounterUI.gameObject.SetActive(SaveManager.instance.preferences.showTimeCounter);
 		timeCounterUI.count = true;
 		backgroundGameObject.SetActive(false);
 		endGameUI.Initialize();
 		uiBorders.Initialize();
 		timeBonusStringBuilder = new StringBuilder();
-		((Behaviour)this).enabled = true;
+		enabled = true;
 	}
 
 	public void InitializePlayerUIs(Transform playerUisTransform)
@@ -277,10 +277,10 @@ public class InGameUIManager : MenuControllerBase
 	public void UpdateBossTimeBonus(float value)
 	{
 		// Formatted once and shared by every player's boss display.
-		string value2 = StringUtilities.FormatScore((long)value, timeBonusStringBuilder, StringUtilities.PtsSize.small);
+		string timeBonusText = StringUtilities.FormatScore((long)value, timeBonusStringBuilder, StringUtilities.PtsSize.small);
 		for (int i = 0; i < playerUIs.Length; i++)
 		{
-			playerUIs[i].bossUI.UpdateTimeBonus(value2);
+			playerUIs[i].bossUI.UpdateTimeBonus(timeBonusText);
 		}
 	}
 
@@ -338,14 +338,14 @@ public class InGameUIManager : MenuControllerBase
 		}
 		for (i = 0; i < length; i++)
 		{
-			BossUI bossUI2 = playerUIs[i].bossUI;
+			BossUI gaugeBossUI = playerUIs[i].bossUI;
 			if (i == length - 1)
 			{
-				yield return bossUI2.StartCoroutine(bossUI2.DisplayBossLifeGaugeCoroutine());
+				yield return gaugeBossUI.StartCoroutine(gaugeBossUI.DisplayBossLifeGaugeCoroutine());
 			}
 			else
 			{
-				bossUI2.StartCoroutine(bossUI2.DisplayBossLifeGaugeCoroutine());
+				gaugeBossUI.StartCoroutine(gaugeBossUI.DisplayBossLifeGaugeCoroutine());
 			}
 		}
 		// Cleared here so IsInBossStartCoroutine turns false once the gauges are displayed.

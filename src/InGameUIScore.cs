@@ -78,8 +78,8 @@ public class InGameUIScore : MonoBehaviour
 		if (MainManager.instance.playersCount > 1)
 		{
 			Color color = MainManager.instance.playersColors.colors[index];
-			color.a = ((Graphic)scoreText).color.a;
-			((Graphic)scoreText).color = color;
+			color.a = scoreText.color.a;
+			scoreText.color = color;
 		}
 		if (MainManager.instance.infiniteModeEnabled)
 		{
@@ -93,10 +93,10 @@ public class InGameUIScore : MonoBehaviour
 		// score pop-ups wait.
 		for (int i = 0; i < 50; i++)
 		{
-			GameObject obj = Object.Instantiate(((Component)scoreFeedBack).gameObject, scoreFeedBackTrsf);
-			scoreFeedBackPool[i] = obj.GetComponent<ScoreFeedBack>();
+			GameObject feedBackGameObject = Object.Instantiate(scoreFeedBack.gameObject, scoreFeedBackTrsf);
+			scoreFeedBackPool[i] = feedBackGameObject.GetComponent<ScoreFeedBack>();
 			scoreFeedBackPool[i].Initialize();
-			obj.SetActive(false);
+			feedBackGameObject.SetActive(false);
 		}
 		scoreStringBuilder = new StringBuilder();
 	}
@@ -116,8 +116,8 @@ public class InGameUIScore : MonoBehaviour
 		{
 			// The numbers are passed to ScoreFeedBackObject unchanged; bonus pop-ups use 1.25 and
 			// 0.5 instead.
-			ScoreFeedBackObject item = new ScoreFeedBackObject(scoreAdded.ToString(), 1f, 0.25f);
-			scoreFeedBackObjectStack.Add(item);
+			ScoreFeedBackObject feedBackObject = new ScoreFeedBackObject(scoreAdded.ToString(), 1f, 0.25f);
+			scoreFeedBackObjectStack.Add(feedBackObject);
 			if (scoreFeedBackCoroutine == null)
 			{
 				scoreFeedBackCoroutine = StartCoroutine(ScoreFeedBackCoroutine());
@@ -136,8 +136,8 @@ public class InGameUIScore : MonoBehaviour
 		scoreAnimationCoroutine = StartCoroutine(ScoreAnimationCoroutine());
 		if (feedBack)
 		{
-			ScoreFeedBackObject item = new ScoreFeedBackObject("+" + scoreAdded, 1.25f, 0.5f);
-			scoreFeedBackObjectStack.Add(item);
+			ScoreFeedBackObject feedBackObject = new ScoreFeedBackObject("+" + scoreAdded, 1.25f, 0.5f);
+			scoreFeedBackObjectStack.Add(feedBackObject);
 			if (scoreFeedBackCoroutine == null)
 			{
 				scoreFeedBackCoroutine = StartCoroutine(ScoreFeedBackCoroutine());
@@ -148,25 +148,25 @@ public class InGameUIScore : MonoBehaviour
 	private Vector3 WorldToCanvasPosition(Vector3 position)
 	{
 		Vector2 referenceResolution = ScreenResolutionManager.referenceResolution;
-		Vector3 vector = playerCamera.firstCamera.WorldToViewportPoint(position);
+		Vector3 viewportPosition = playerCamera.firstCamera.WorldToViewportPoint(position);
 		// Canvas width is derived from the reference height and the camera's aspect: at 1080 high
 		// and a ratio of 0.5, width is 540.
 		referenceResolution.x = referenceResolution.y * playerCamera.GetRatio();
 		// Viewport 0..1 becomes canvas coordinates centered on 0; viewport x 0.75 at width 540
 		// gives 135.
-		return new Vector3(vector.x * referenceResolution.x - referenceResolution.x * 0.5f, vector.y * referenceResolution.y - referenceResolution.y * 0.5f, 0f);
+		return new Vector3(viewportPosition.x * referenceResolution.x - referenceResolution.x * 0.5f, viewportPosition.y * referenceResolution.y - referenceResolution.y * 0.5f, 0f);
 	}
 
 	public void UpdateComboMultiplier(int value, Vector3 position)
 	{
 		for (int i = 0; i < scoreFeedBackPool.Length; i++)
 		{
-			if (!((Component)scoreFeedBackPool[i]).gameObject.activeSelf)
+			if (!scoreFeedBackPool[i].gameObject.activeSelf)
 			{
-				ScoreFeedBack obj = scoreFeedBackPool[i];
-				obj.trsf.anchoredPosition3D = WorldToCanvasPosition(position);
-				obj.scoreFeedBackObject = new ScoreFeedBackObject("x" + value, 1f, 0.25f);
-				((Component)obj).gameObject.SetActive(true);
+				ScoreFeedBack pooledFeedBack = scoreFeedBackPool[i];
+				pooledFeedBack.trsf.anchoredPosition3D = WorldToCanvasPosition(position);
+				pooledFeedBack.scoreFeedBackObject = new ScoreFeedBackObject("x" + value, 1f, 0.25f);
+				pooledFeedBack.gameObject.SetActive(true);
 				break;
 			}
 		}
@@ -196,13 +196,13 @@ public class InGameUIScore : MonoBehaviour
 		{
 			for (int i = 0; i < scoreFeedBackPool.Length; i++)
 			{
-				if (!((Component)scoreFeedBackPool[i]).gameObject.activeSelf)
+				if (!scoreFeedBackPool[i].gameObject.activeSelf)
 				{
-					ScoreFeedBack obj = scoreFeedBackPool[i];
-					obj.trsf.anchoredPosition3D = WorldToCanvasPosition(playerTransform.localPosition);
-					obj.scoreFeedBackObject = scoreFeedBackObjectStack[0];
+					ScoreFeedBack pooledFeedBack = scoreFeedBackPool[i];
+					pooledFeedBack.trsf.anchoredPosition3D = WorldToCanvasPosition(playerTransform.localPosition);
+					pooledFeedBack.scoreFeedBackObject = scoreFeedBackObjectStack[0];
 					scoreFeedBackObjectStack.RemoveAt(0);
-					((Component)obj).gameObject.SetActive(true);
+					pooledFeedBack.gameObject.SetActive(true);
 					break;
 				}
 			}
@@ -218,13 +218,13 @@ public class InGameUIScore : MonoBehaviour
 		{
 			displayedScore = MathUtilities.LerpLong(previousScore, nextScore, time / scoreAnimationDuration);
 			float width;
-			((TMP_Text)scoreText).text = StringUtilities.FormatScore(displayedScore, scoreStringBuilder, StringUtilities.PtsSize.small, out width, digitSize, pointSize);
+			scoreText.text = StringUtilities.FormatScore(displayedScore, scoreStringBuilder, StringUtilities.PtsSize.small, out width, digitSize, pointSize);
 			scoreRectTransform.sizeDelta = new Vector2(width, 0f);
 			// Scaled time, so the count-up stops while the game is paused.
 			time += Time.deltaTime;
 			yield return null;
 		}
 		displayedScore = nextScore;
-		((TMP_Text)scoreText).text = StringUtilities.FormatScore(nextScore, scoreStringBuilder, StringUtilities.PtsSize.small);
+		scoreText.text = StringUtilities.FormatScore(nextScore, scoreStringBuilder, StringUtilities.PtsSize.small);
 	}
 }

@@ -47,16 +47,16 @@ public class OverClockUI : MonoBehaviour
 	{
 		// The material is copied per instance so SetColor changes only this gauge; the copy is
 		// destroyed in OnDestroy.
-		Material material = new Material(((Graphic)overClockGauge).material);
-		((Graphic)overClockGauge).material = material;
-		overClockGaugeColor = ((Graphic)overClockGauge).color;
+		Material gaugeMaterial = new Material(overClockGauge.material);
+		overClockGauge.material = gaugeMaterial;
+		overClockGaugeColor = overClockGauge.color;
 		overClockGameObject.SetActive(false);
-		overclockBorderColor = ((Graphic)overClockborders[0]).color;
+		overclockBorderColor = overClockborders[0].color;
 		overclockBorderColor.a = 0f;
 		for (int i = 0; i < overClockborders.Length; i++)
 		{
-			((Graphic)overClockborders[i]).color = overclockBorderColor;
-			((Component)overClockborders[i]).gameObject.SetActive(false);
+			overClockborders[i].color = overclockBorderColor;
+			overClockborders[i].gameObject.SetActive(false);
 		}
 		UpdateOverClockGauge(0f);
 		GameManager.instance.playersManager.players[index].overClock.Initialize(index);
@@ -64,7 +64,7 @@ public class OverClockUI : MonoBehaviour
 
 	private void OnDestroy()
 	{
-		Object.Destroy(((Graphic)overClockGauge).material);
+		Object.Destroy(overClockGauge.material);
 	}
 
 	public void UpdateOverClockGauge(float value)
@@ -72,12 +72,12 @@ public class OverClockUI : MonoBehaviour
 		// The gauge value travels in the red channel of the vertex color, presumably read by the
 		// shader as the fill amount.
 		overClockGaugeColor.r = value;
-		((Graphic)overClockGauge).color = overClockGaugeColor;
+		overClockGauge.color = overClockGaugeColor;
 	}
 
 	public void SetOverClockGaugeColor(Color color)
 	{
-		((Graphic)overClockGauge).material.SetColor(colorID, color);
+		overClockGauge.material.SetColor(colorID, color);
 	}
 
 	public void EnableOverClock()
@@ -85,7 +85,7 @@ public class OverClockUI : MonoBehaviour
 		StartCoroutine(EnableOverClockCoroutine());
 		for (int i = 0; i < overClockborders.Length; i++)
 		{
-			((Component)overClockborders[i]).gameObject.SetActive(true);
+			overClockborders[i].gameObject.SetActive(true);
 		}
 		// Only one border fade runs at a time; a new call replaces it, starting from whatever
 		// alpha is current.
@@ -126,8 +126,8 @@ public class OverClockUI : MonoBehaviour
 		overclockBorderColor.a = 0f;
 		for (int i = 0; i < overClockborders.Length; i++)
 		{
-			((Graphic)overClockborders[i]).color = overclockBorderColor;
-			((Component)overClockborders[i]).gameObject.SetActive(false);
+			overClockborders[i].color = overclockBorderColor;
+			overClockborders[i].gameObject.SetActive(false);
 		}
 	}
 
@@ -138,7 +138,7 @@ public class OverClockUI : MonoBehaviour
 			overClockTrsf[j].localPosition = new Vector3(0f, 0f, 0f);
 		}
 		overClockGameObject.SetActive(true);
-		Color color = new Color(1f, 1f, 1f, 1f);
+		Color textColor = new Color(1f, 1f, 1f, 1f);
 		float timer = 0f;
 		while (timer < 1f)
 		{
@@ -150,26 +150,26 @@ public class OverClockUI : MonoBehaviour
 			for (int i = 0; i < overClockTrsf.Length; i++)
 			{
 				float t = movementCurve.Evaluate(timer);
-				float num = Mathf.SmoothStep(minAmplitude.x, maxAmplitude.x, t);
-				float num2 = Mathf.SmoothStep(minAmplitude.y, maxAmplitude.y, t);
+				float amplitudeX = Mathf.SmoothStep(minAmplitude.x, maxAmplitude.x, t);
+				float amplitudeY = Mathf.SmoothStep(minAmplitude.y, maxAmplitude.y, t);
 				// Each element jitters randomly every frame within an amplitude that follows
 				// movementCurve across the duration.
-				overClockTrsf[i].localPosition = new Vector3(Random.Range(0f - num, num), Random.Range(0f - num2, num2), 0f);
+				overClockTrsf[i].localPosition = new Vector3(Random.Range(0f - amplitudeX, amplitudeX), Random.Range(0f - amplitudeY, amplitudeY), 0f);
 			}
-			color.a = alphaCurve.Evaluate(timer);
+			textColor.a = alphaCurve.Evaluate(timer);
 			for (int k = 0; k < overClockTexts.Length; k++)
 			{
-				((Graphic)overClockTexts[k]).color = color;
+				overClockTexts[k].color = textColor;
 			}
 			// The timer normalizes to 0..1 over duration seconds; a duration of zero would end the
 			// loop at once.
 			timer += Time.deltaTime / duration;
 			yield return null;
 		}
-		color.a = 0f;
+		textColor.a = 0f;
 		for (int l = 0; l < overClockTexts.Length; l++)
 		{
-			((Graphic)overClockTexts[l]).color = color;
+			overClockTexts[l].color = textColor;
 		}
 		overClockGameObject.SetActive(false);
 	}
@@ -178,14 +178,14 @@ public class OverClockUI : MonoBehaviour
 	{
 		// Starts from the current alpha of the first border, so an interrupted fade continues
 		// without a jump.
-		float currentAlpha = ((Graphic)overClockborders[0]).color.a;
+		float currentAlpha = overClockborders[0].color.a;
 		// At the 4× rate a fade lasts about 0.25 s of scaled time.
 		for (float i = 0f; i < 1f; i += Time.deltaTime * 4f)
 		{
 			overclockBorderColor.a = Mathf.Lerp(currentAlpha, targetAlpha, i);
 			for (int j = 0; j < overClockborders.Length; j++)
 			{
-				((Graphic)overClockborders[j]).color = overclockBorderColor;
+				overClockborders[j].color = overclockBorderColor;
 			}
 			yield return null;
 		}
@@ -194,15 +194,15 @@ public class OverClockUI : MonoBehaviour
 		{
 			for (int k = 0; k < overClockborders.Length; k++)
 			{
-				((Graphic)overClockborders[k]).color = overclockBorderColor;
-				((Component)overClockborders[k]).gameObject.SetActive(false);
+				overClockborders[k].color = overclockBorderColor;
+				overClockborders[k].gameObject.SetActive(false);
 			}
 		}
 		else
 		{
 			for (int l = 0; l < overClockborders.Length; l++)
 			{
-				((Graphic)overClockborders[l]).color = overclockBorderColor;
+				overClockborders[l].color = overclockBorderColor;
 			}
 		}
 		animateBordersColorCoroutine = null;

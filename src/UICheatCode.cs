@@ -93,13 +93,13 @@ public class UICheatCode : MonoBehaviour
         }
 
         // Both axes are read so that a held stick can be released before the next step counts.
-        float f1 = ReInput.players.SystemPlayer.GetAxis(UIVerticalID);
-        float f2 = ReInput.players.SystemPlayer.GetAxis(UIHorizontalID);
+        float vertical = ReInput.players.SystemPlayer.GetAxis(UIVerticalID);
+        float horizontal = ReInput.players.SystemPlayer.GetAxis(UIHorizontalID);
 
         if(buttonPressed)
         {
             // The next step waits until the stick has gone back to the middle.
-            if(Mathf.Approximately(f1, 0.0f) && Mathf.Approximately(f2, 0.0f))
+            if(Mathf.Approximately(vertical, 0.0f) && Mathf.Approximately(horizontal, 0.0f))
             {                
                 buttonPressed = false;
             }
@@ -107,19 +107,19 @@ public class UICheatCode : MonoBehaviour
         }
 
         // Vertical is checked first, so a diagonal counts as up or down.
-        if (f1 > 0.5f)
+        if (vertical > 0.5f)
         {
             SecretCodeStep(UIInputDirection.up);
         }
-        else if (f1 < -0.5f)
+        else if (vertical < -0.5f)
         {
             SecretCodeStep(UIInputDirection.down);
         }
-        else if (f2 > 0.5f)
+        else if (horizontal > 0.5f)
         {
             SecretCodeStep(UIInputDirection.right);
         }
-        else if (f2 < -0.5f)
+        else if (horizontal < -0.5f)
         {
             SecretCodeStep(UIInputDirection.left);
         }
@@ -179,7 +179,7 @@ public class UICheatCode : MonoBehaviour
             StartCoroutine(glyphs[i].GlyphAppearCoroutine(glyphAnimationScale));
 
             // Staggers glyphs by about 25 ms each, at least one frame apart.
-            for (float f = 0.0f; f < 0.025f; f += Time.unscaledDeltaTime)
+            for (float elapsed = 0.0f; elapsed < 0.025f; elapsed += Time.unscaledDeltaTime)
             {
                 yield return null;
             }
@@ -193,7 +193,7 @@ public class UICheatCode : MonoBehaviour
         {
             glyphs[i].Disable();
 
-            for (float f = 0.0f; f < 0.025f; f += Time.unscaledDeltaTime)
+            for (float elapsed = 0.0f; elapsed < 0.025f; elapsed += Time.unscaledDeltaTime)
             {
                 yield return null;
             }
