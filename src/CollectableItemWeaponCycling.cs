@@ -19,17 +19,17 @@ public class CollectableItemWeaponCycling : CollectableItemBase
 	{
 		// Cycles only through ships unlocked in the save; with none unlocked the indexing below
 		// fails.
-		List<int> list = new List<int>();
+		List<int> unlockedShips = new List<int>();
 		bool[] ships = SaveManager.instance.progression.ships;
-		int num = ships.Length;
-		for (int i = 0; i < num; i++)
+		int shipsCount = ships.Length;
+		for (int i = 0; i < shipsCount; i++)
 		{
 			if (ships[i])
 			{
-				list.Add(i);
+				unlockedShips.Add(i);
 			}
 		}
-		weapons = list.ToArray();
+		weapons = unlockedShips.ToArray();
 		weaponsLength = weapons.Length;
 		currentIndex = Random.Range(0, weaponsLength);
 		currentWeaponIndex = weapons[currentIndex];
@@ -58,20 +58,20 @@ public class CollectableItemWeaponCycling : CollectableItemBase
 		// Stops cycling once collected.
 		if (coll2D.enabled)
 		{
-			float num = Time.time % cycleTime;
+			float cycleTimePhase = Time.time % cycleTime;
 			// Time modulo cycleTime wrapping below its last value marks one full cycle.
-			if (num < previousTime)
+			if (cycleTimePhase < previousTime)
 			{
 				CycleWeapon();
 			}
-			previousTime = num;
+			previousTime = cycleTimePhase;
 		}
 	}
 	protected override void CollectItem(PlayerManager playerManager)
 	{
-		int data = playerManager.ApplyWeaponData(currentWeaponIndex, true);
+		int weaponIndex = playerManager.ApplyWeaponData(currentWeaponIndex, true);
 		SoundPlayer.instance.PlaySound(grabSound);
-		voiceSound = MainManager.instance.playerWeaponDatas[data].soundData;
+		voiceSound = MainManager.instance.playerWeaponDatas[weaponIndex].soundData;
 	}
 	protected void CycleWeapon()
 	{

@@ -42,10 +42,10 @@ public class EnvironmentWeaponShootTowardPlayer : EnvironmentWeapon
         {
             // The player's local position is compared with the turret's world position, so this
             // assumes the player's parent sits at the world origin.
-            Vector3 vector = target.trsf.localPosition - lookTransform.position;
-            if (vector.sqrMagnitude < sqrRange)
+            Vector3 toTarget = target.trsf.localPosition - lookTransform.position;
+            if (toTarget.sqrMagnitude < sqrRange)
             {
-                lookTransform.forward = vector;
+                lookTransform.forward = toTarget;
                 weapon.Shoot();
             }
             else

@@ -31,12 +31,12 @@ public class GameManager : MonoBehaviour
 		{
 			// Editor launches bypass the menu, so zeroed player data and save data are created
 			// here.
-			int[] array = new int[MainManager.instance.playersCount];
-			for (int i = 0; i < array.Length; i++)
+			int[] shipsIndex = new int[MainManager.instance.playersCount];
+			for (int i = 0; i < shipsIndex.Length; i++)
 			{
-				array[i] = 0;
+				shipsIndex[i] = 0;
 			}
-			PlayersDatas.CreatePlayersDatas(array);
+			PlayersDatas.CreatePlayersDatas(shipsIndex);
 			SaveManager.instance.Load();
 		}
 		if (MainManager.instance.playersCount > 1)
@@ -54,14 +54,14 @@ public class GameManager : MonoBehaviour
 		this.loadingSceneUnloaded = false;
 		// Factors grow linearly with the difficulty enum value, e.g. value 2 with multiplier 0.5
 		// gives 2.
-		float num = (float)MainManager.instance.difficulty;
-		this.difficultyFactor1 = 1f + num * this.difficultyMultiplier1;
-		this.difficultyFactor2 = 1f + num * this.difficultyMultiplier2;
-		this.difficultyFactor3 = 1f + num * this.difficultyMultiplier3;
+		float difficultyLevel = (float)MainManager.instance.difficulty;
+		this.difficultyFactor1 = 1f + difficultyLevel * this.difficultyMultiplier1;
+		this.difficultyFactor2 = 1f + difficultyLevel * this.difficultyMultiplier2;
+		this.difficultyFactor3 = 1f + difficultyLevel * this.difficultyMultiplier3;
 		// The first player adds nothing; each extra player adds one multiplier step.
-		this.multiplayerDifficultyFactor = 1f + ((float)MainManager.instance.playersCount - 1f) * this.multiplayerDifficultyMultiplier;
-		this.infiniteLoopShootRateFactor = 1f + (float)MainManager.instance.infiniteLoopCount * this.infiniteLoopShootRateMultiplier;
-		this.infiniteLoopBlastRateFactor = 1f + (float)MainManager.instance.infiniteLoopCount * this.infiniteLoopBlastRateMultiplier;
+		this.multiplayerDifficultyFactor = 1f + (MainManager.instance.playersCount - 1f) * this.multiplayerDifficultyMultiplier;
+		this.infiniteLoopShootRateFactor = 1f + MainManager.instance.infiniteLoopCount * this.infiniteLoopShootRateMultiplier;
+		this.infiniteLoopBlastRateFactor = 1f + MainManager.instance.infiniteLoopCount * this.infiniteLoopBlastRateMultiplier;
 		this.infiniteLoopSuicideBoulettesFactor = 1 + MainManager.instance.infiniteLoopCount * this.infiniteLoopSuicideBoulettesMultiplier;
 		this.levelManager = UnityEngine.Object.FindObjectOfType<LevelManager>();
 		this.currentCheckPoint = this.levelManager.GetCheckPoint(MainManager.instance.startingCheckPoint);

@@ -61,13 +61,13 @@ public class ScoreManager : MonoBehaviour
 		this.collectableScores = new List<CollectableScore>();
 		for (int l = 0; l < this.poolSize; l++)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.collectableScore.gameObject);
-			gameObject.name += l.ToString();
-			gameObject.SetActive(false);
-			gameObject.transform.SetParent(this.trsf);
-			CollectableScore component = gameObject.GetComponent<CollectableScore>();
-			component.Initialize();
-			this.collectableScores.Add(component);
+			GameObject collectableObject = UnityEngine.Object.Instantiate<GameObject>(this.collectableScore.gameObject);
+			collectableObject.name += l.ToString();
+			collectableObject.SetActive(false);
+			collectableObject.transform.SetParent(this.trsf);
+			CollectableScore collectable = collectableObject.GetComponent<CollectableScore>();
+			collectable.Initialize();
+			this.collectableScores.Add(collectable);
 		}
 		base.enabled = true;
 	}
@@ -87,7 +87,7 @@ public class ScoreManager : MonoBehaviour
 
 	public void EnterCheckPoint(bool deadSinceLastCheckPointValue)
 	{
-		bool flag = false;
+		bool anyPerfectCheckPoint = false;
 		for (int i = 0; i < this.playersCount; i++)
 		{
 			// A player with no death since the last checkpoint gets everything scored since then
@@ -96,7 +96,7 @@ public class ScoreManager : MonoBehaviour
 			{
 				this.AddToScoreBonus(this.scoresSinceLastCheckPoint[i], i);
 				this.players[i].PlayPerfectFX();
-				flag = true;
+				anyPerfectCheckPoint = true;
 			}
 			this.scoresSinceLastCheckPoint[i] = 0;
 			this.killsSinceLastCheckPoint[i] = 0;
@@ -104,7 +104,7 @@ public class ScoreManager : MonoBehaviour
 			// bonus.
 			this.players[i].deadSinceLastCheckPoint = deadSinceLastCheckPointValue;
 		}
-		if (flag)
+		if (anyPerfectCheckPoint)
 		{
 			SoundPlayer.instance.PlaySound(this.perfectCheckPointSoundData);
 		}
@@ -181,11 +181,11 @@ public class ScoreManager : MonoBehaviour
 			return;
 		}
 		// Owner values are used directly as player indices.
-		int num = (int)_owner;
+		int playerIndex = (int)_owner;
 		// Overclock is granted only while a combo is already running (chain of 2 or more).
 		if (overClockBonus > 0 && this.chainMultiplicator > 1)
 		{
-			this.players[num].overClock.AddOverClockIfReady(overClockBonus);
+			this.players[playerIndex].overClock.AddOverClockIfReady(overClockBonus);
 		}
 		if (addToChainMultiplier)
 		{
@@ -200,14 +200,14 @@ public class ScoreManager : MonoBehaviour
 			StatsManager.instance.UpdateMaxCombo(this.chainMultiplicator);
 			// Combo pitch rises with the chain and reaches the top of the range at chain 10; past
 			// that Lerp clamps.
-			SoundPlayer.instance.PlayRandomSoundAndOverridePitch(this.addComboSound, Mathf.Lerp(this.addComboSound.pitch.x, this.addComboSound.pitch.y, (float)this.chainMultiplicator / 10f));
+			SoundPlayer.instance.PlayRandomSoundAndOverridePitch(this.addComboSound, Mathf.Lerp(this.addComboSound.pitch.x, this.addComboSound.pitch.y, this.chainMultiplicator / 10f));
 			// Incremented after the UI and stats use it, so the first chained kill reports chain
 			// 1.
 			this.chainMultiplicator++;
 		}
 		if (addToKills)
 		{
-			this.AddToKills(1, num);
+			this.AddToKills(1, playerIndex);
 		}
 	}
 
@@ -253,7 +253,7 @@ public class ScoreManager : MonoBehaviour
 	public long GetScoreMultiplier()
 	{
 		// Indexed by difficulty enum value, so the table must have an entry for every Difficulty.
-		return this.scoreMultiplierBase * (long)ScoreManager.scoreMultipliers[(int)MainManager.instance.difficulty];
+		return this.scoreMultiplierBase * ScoreManager.scoreMultipliers[(int)MainManager.instance.difficulty];
 	}
 
 	[SerializeField]

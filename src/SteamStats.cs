@@ -62,20 +62,20 @@ public static class SteamStats
     {
         // The keys are copied first because assigning into the dictionary while enumerating its
         // key collection throws.
-        List<string> list = new List<string>(intStats.Keys);
-        for (int i = 0; i < list.Count; i++)
+        List<string> intStatNames = new List<string>(intStats.Keys);
+        for (int i = 0; i < intStatNames.Count; i++)
         {
             int value;
-            SteamUserStats.GetStat(list[i], out value);
-            intStats[list[i]] = value;
+            SteamUserStats.GetStat(intStatNames[i], out value);
+            intStats[intStatNames[i]] = value;
         }
 
-        List<string> list2 = new List<string>(floatStats.Keys);
-        for (int i = 0; i < list2.Count; i++)
+        List<string> floatStatNames = new List<string>(floatStats.Keys);
+        for (int i = 0; i < floatStatNames.Count; i++)
         {
             float value;
-            SteamUserStats.GetStat(list2[i], out value);
-            floatStats[list2[i]] = value;
+            SteamUserStats.GetStat(floatStatNames[i], out value);
+            floatStats[floatStatNames[i]] = value;
         }
     }
 

@@ -14,17 +14,17 @@ public class TargetFinder : MonoBehaviour
 	public PlayerManager GetTargetPlayer(Vector3 position, bool switchStat)
 	{
 		PlayerManager playerManager = null;
-		float num = float.MaxValue;
+		float nearestSqrDistance = float.MaxValue;
 		for (int i = 0; i < this.playersCount; i++)
 		{
 			if (this.players[i].isReady && switchStat == this.players[i].switchStat)
 			{
 				// Squared distance is enough to compare nearness and avoids a square root.
 				float sqrMagnitude = (position - this.players[i].trsf.localPosition).sqrMagnitude;
-				if (sqrMagnitude < num)
+				if (sqrMagnitude < nearestSqrDistance)
 				{
 					playerManager = this.players[i];
-					num = sqrMagnitude;
+					nearestSqrDistance = sqrMagnitude;
 				}
 			}
 		}
@@ -35,15 +35,15 @@ public class TargetFinder : MonoBehaviour
 	public PlayerManager GetTargetPlayerAnySwitchStat(Vector3 position, bool switchStat)
 	{
 		PlayerManager playerManager = null;
-		float num = float.MaxValue;
-		Vector3 b;
+		float nearestSqrDistance = float.MaxValue;
+		Vector3 layerOffset;
 		if (switchStat)
 		{
-			b = LevelManager.layersDistance;
+			layerOffset = LevelManager.layersDistance;
 		}
 		else
 		{
-			b = -LevelManager.layersDistance;
+			layerOffset = -LevelManager.layersDistance;
 		}
 		for (int i = 0; i < this.playersCount; i++)
 		{
@@ -52,21 +52,21 @@ public class TargetFinder : MonoBehaviour
 				if (switchStat == this.players[i].switchStat)
 				{
 					float sqrMagnitude = (position - this.players[i].trsf.localPosition).sqrMagnitude;
-					if (sqrMagnitude < num)
+					if (sqrMagnitude < nearestSqrDistance)
 					{
 						playerManager = this.players[i];
-						num = sqrMagnitude;
+						nearestSqrDistance = sqrMagnitude;
 					}
 				}
 				else
 				{
 					// A player on the other layer is compared as if the position were shifted by
 					// one layer distance.
-					float sqrMagnitude2 = (position + b - this.players[i].trsf.localPosition).sqrMagnitude;
-					if (sqrMagnitude2 < num)
+					float otherLayerSqrMagnitude = (position + layerOffset - this.players[i].trsf.localPosition).sqrMagnitude;
+					if (otherLayerSqrMagnitude < nearestSqrDistance)
 					{
 						playerManager = this.players[i];
-						num = sqrMagnitude2;
+						nearestSqrDistance = otherLayerSqrMagnitude;
 					}
 				}
 			}
@@ -78,47 +78,47 @@ public class TargetFinder : MonoBehaviour
 	{
 		bool switchStatFromPosition = PlayersSwitchManager.GetSwitchStatFromPosition(position.x);
 		PlayerManager playerManager;
-		int num = 0;
-		Vector3 b;
+		int nearestPlayerIndex = 0;
+		Vector3 layerOffset;
 		if (switchStatFromPosition)
 		{
-			b = LevelManager.layersDistance;
+			layerOffset = LevelManager.layersDistance;
 		}
 		else
 		{
-			b = -LevelManager.layersDistance;
+			layerOffset = -LevelManager.layersDistance;
 		}
 		Vector3 localPosition;
 		if (this.playersCount > 1)
 		{
-			float num2 = float.MaxValue;
+			float nearestSqrDistance = float.MaxValue;
 			for (int i = 0; i < this.playersCount; i++)
 			{
 				playerManager = this.players[i];
 				if (playerManager.isReady)
 				{
-					float num3 = 0f;
+					float sqrDistance = 0f;
 					if (switchStatFromPosition != playerManager.switchStat)
 					{
 						// Cross-layer players carry a fixed 512 penalty on squared distance, so a
 						// same-layer player is preferred unless much farther.
-						num3 = (position + b - this.players[i].trsf.localPosition).sqrMagnitude + 512f;
+						sqrDistance = (position + layerOffset - this.players[i].trsf.localPosition).sqrMagnitude + 512f;
 					}
 					else
 					{
-						num3 = (position - this.players[i].trsf.localPosition).sqrMagnitude;
+						sqrDistance = (position - this.players[i].trsf.localPosition).sqrMagnitude;
 					}
-					if (num3 < num2)
+					if (sqrDistance < nearestSqrDistance)
 					{
-						num = i;
-						num2 = num3;
+						nearestPlayerIndex = i;
+						nearestSqrDistance = sqrDistance;
 					}
 				}
 			}
 		}
 		// Falls back to player 0 when single-player or when no player is ready, so this never
 		// returns nothing.
-		playerManager = this.players[num];
+		playerManager = this.players[nearestPlayerIndex];
 		localPosition = playerManager.trsf.localPosition;
 		// A target on the other layer has its x shifted into the caller's layer.
 		if (switchStatFromPosition != playerManager.switchStat)
