@@ -287,9 +287,9 @@ public class Boss01 : BossBase
 			value = 0f;
 			while (value < padsSpawnDuration)
 			{
-				float value2 = smoothCurve.Evaluate(value / padsSpawnDuration);
-				core.spriteRenderer.color = Color.Lerp(coreStartColor, endColor, value2);
-				Color color = Color.Lerp(startColor, endColor, value2);
+				float smoothValue = smoothCurve.Evaluate(value / padsSpawnDuration);
+				core.spriteRenderer.color = Color.Lerp(coreStartColor, endColor, smoothValue);
+				Color color = Color.Lerp(startColor, endColor, smoothValue);
 				SetSpritesColor(color, false);
 				value += Time.deltaTime;
 				yield return null;
@@ -333,8 +333,8 @@ public class Boss01 : BossBase
 				endColor = new Color(0f, 0f, 0f, 1f);
 				while (value < turnOffLightsDuration)
 				{
-					float value2 = smoothCurve.Evaluate(value / turnOffLightsDuration);
-					Color color = Color.Lerp(startColor, endColor, value2);
+					float smoothValue = smoothCurve.Evaluate(value / turnOffLightsDuration);
+					Color color = Color.Lerp(startColor, endColor, smoothValue);
 					SetSpritesColor(color, true);
 					value += Time.deltaTime;
 					yield return null;
@@ -406,8 +406,8 @@ public class Boss01 : BossBase
 			Color endColor = new Color(0f, 0f, 1f, 1f);
 			while (value < turnOnLightsDuration)
 			{
-				float value2 = smoothCurve.Evaluate(value / turnOnLightsDuration);
-				Color color = Color.Lerp(startColor, endColor, value2);
+				float smoothValue = smoothCurve.Evaluate(value / turnOnLightsDuration);
+				Color color = Color.Lerp(startColor, endColor, smoothValue);
 				SetSpritesColor(color, true);
 				value += Time.deltaTime;
 				yield return null;
@@ -581,8 +581,8 @@ public class Boss01 : BossBase
 		Color startColor = new Color(0f, 0f, 0f, 1f);
 		while (value < 0.25f)
 		{
-			float value2 = smoothCurve.Evaluate(value / 0.25f);
-			Color color = Color.Lerp(startColor, endColor, value2);
+			float smoothValue = smoothCurve.Evaluate(value / 0.25f);
+			Color color = Color.Lerp(startColor, endColor, smoothValue);
 			core.spriteRenderer.color = color;
 			value += Time.deltaTime;
 			yield return null;

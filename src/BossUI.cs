@@ -151,8 +151,8 @@ public class BossUI : MonoBehaviour
         while(value < 1f)
         {
             // Smoothstep easing, 3v² − 2v³, so the gauge opening starts and ends slowly.
-            float value2 = value * value * (3 - 2 * value);
-            bossLifeGaugeTrsf.localScale = Vector3.Lerp(startScale, scale, value2);
+            float smoothValue = value * value * (3 - 2 * value);
+            bossLifeGaugeTrsf.localScale = Vector3.Lerp(startScale, scale, smoothValue);
             value += Time.deltaTime / duration;
             yield return null;
         }
@@ -210,8 +210,8 @@ public class BossUI : MonoBehaviour
         float value = 0f;
         while (value < 1f)
         {
-            float value2 = value * value * (3 - 2 * value);
-            bossLifeGaugeTrsf.localScale = Vector3.Lerp(scale, endScale, value2);
+            float smoothValue = value * value * (3 - 2 * value);
+            bossLifeGaugeTrsf.localScale = Vector3.Lerp(scale, endScale, smoothValue);
             // Unlike the opening, the shrink uses unscaled time, so it still finishes while the
             // game is paused.
             value += Time.unscaledDeltaTime / duration;
