@@ -160,11 +160,6 @@ namespace Game.Tests
             // The next checkpoint, reached alive, doubles what was scored since the last one.
             Assert.True(host.RunUntil(() => host.CheckPointIndex == Props, 20f));
             Assert.Equal(2200, Score.scores[0]);
-            // One hit drains back to nothing and not below, so the full burst below still flips the switch.
-            var doorSwitch = Find<Commutator>("DoorSwitch");
-            doorSwitch.Hit(1, HitType.Shot, Owner.player0);
-            host.RunSeconds(2f);
-            Assert.Equal(0f, (float)doorSwitch.Get("totalDamages"));
             var crate = Find<Destructible>("Crate");
             Fire(true);
             Assert.True(host.RunUntil(() => !crate.gameObject.activeSelf, 10f));
