@@ -323,6 +323,7 @@ namespace Example
                         return RunUntil(() => !keys.Find("RebindPanel").gameObject.activeSelf, 3f);
                     }
                     if (!Rebind("shoot", "Q") || !Rebind("switch", "P")) return false;
+                    Press("K"); RunSeconds(1f); // the refused rebinding has ended: a later key binds nothing
                     Print($"player 1 keys: shoot {Bound("shoot")}, switch {Bound("switch")}");
                     if (!LeaveOptions()) return false;
                     Rewired.Player p1 = ReInput.players.GetPlayer(0);

@@ -10,9 +10,9 @@ public class MobMovementLinear : MobMovementBase, IFixedUpdatable {
         // Moves along the mob's own up axis unless a subclass overwrites direction.
         direction = new Vector2(mob.transform.up.x, mob.transform.up.y);
 
-        StartCoroutine(WaitBeforeMoveCoroutine());
-
         base.Enable();
+
+        StartCoroutine(WaitBeforeMoveCoroutine());
     }
 
     public override void DoFixedUpdate() {

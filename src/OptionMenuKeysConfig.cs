@@ -535,7 +535,7 @@ public class OptionMenuKeysConfig : MenuBase
         {
             // Protected bindings cannot be replaced. The prompt shows "not assignable" for one
             // second and mapping ends. Unprotected conflicts are taken from their previous owner.
-            data.responseCallback.Invoke(InputMapper.ConflictResponse.Ignore);
+            data.responseCallback.Invoke(InputMapper.ConflictResponse.Cancel);
             pressKeyText.text = conflictNotAssignable;
             StartCoroutine(ConflictDelayCoroutine());
         }
